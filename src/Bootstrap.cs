@@ -1,0 +1,51 @@
+using ClientCore;
+using GameCore;
+using System;
+using UnityEngine;
+public class Bootstrap : WWindow
+{
+    public Transform globalTrans;
+    /// <summary>
+    /// Startup screen. The globals are made only on the first boot, detected by the missing
+    /// LevelManager.
+    /// </summary>
+    private void Awake()
+    {
+        Application.targetFrameRate = 60;
+        if (LevelManager.instance == null)
+        {
+            UIManagerT.Singleton.DestroyWindow("StartGarageLoadingPanel");
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
+            var global = GameObject.Instantiate(globalTrans);
+            global.name = "Global";
+            GameObject.DontDestroyOnLoad(global);                  
+            AdManager.instance.Init();               
+            PlayerData.instance.firstStartTime = DateTime.UtcNow;
+            PlayerData.instance.CalcContinueStartDay();
+
+            // Only one offer pack is flagged, in order of priority: novice, special, gold, then
+            // recommended.
+            if (PlayerData.instance.noviceIap)
+            {
+                PlayerData.instance.showNovicePacke = true;
+            }
+            else if (PlayerData.instance.haveSpecailPackage)
+                 PlayerData.instance.showSpecailPackage = true;
+            else if (PlayerData.instance.goldPackageIap)
+                 PlayerData.instance.showgoldPackage = true;
+            else 
+                PlayerData.instance.showRecommendPackage = true;
+
+        }
+        else
+        {
+            // On later loads the globals already exist, so only the level canvas is torn down.
+            UIManagerT.Singleton.DestroyWindow("LevelCanvas");            
+        }
+    }
+
+    private void Update()
+    {
+    }
+
+}
