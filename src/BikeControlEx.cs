@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using Sytatia;
-using EvleVia;
 using TMPro;
 /// <summary>
 /// Player bike controller. Moves the transform directly along +Z each frame and does not use
@@ -630,7 +628,9 @@ public class BikeControlEx : MonoBehaviour
 
     void OnEatCoin(Transform coinTrans)
     { 
-                
+        LevelManager.instance.goldCollection++;
+        UIManager.instance.hud.PlayGoldEffect(Camera.main.WorldToScreenPoint(coinTrans.position));
+        coinTrans.gameObject.SetActive(false);
     }
 
     void NewBieHitEnd()

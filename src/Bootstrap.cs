@@ -1,5 +1,4 @@
 using ClientCore;
-using GameCore;
 using System;
 using UnityEngine;
 public class Bootstrap : WWindow

@@ -43,6 +43,7 @@ public class GaragePanel : MonoBehaviour
     public GameObject[] typeHighLight;
 
     private int guidePrice = 1000;
+    private const int FREE_COIN_GOLD = 200;
 
     private int carfive = 5;
     private int carten = 10;
@@ -340,6 +341,7 @@ public class GaragePanel : MonoBehaviour
         Debug.Log("GaragePanel,BuyGold");
         IapInfo iapInfo = IapManager.instance.GetIapInfoWithNeedGold(needGold);
         UIManagerT uiManager = TSingleton<UIManagerT>.Singleton;
+        IapManager.instance.InPurchasing(iapInfo);
     }
 
     [ComBind]
@@ -361,6 +363,7 @@ public class GaragePanel : MonoBehaviour
             {
                 Debug.Log("GaragePanel,OnBuy2");
                 UIManagerT uiManager = TSingleton<UIManagerT>.Singleton;
+                uiManager.ShowWindow("NoviceIapPanel");
             }
             else
             {
@@ -439,6 +442,7 @@ public class GaragePanel : MonoBehaviour
                         Debug.Log("GaragePanel,OnBuy9");
                         IapInfo goldInfo = IapManager.instance.GetIapInfoWithNeedGold(needGold);
                         UIManagerT uiManager = TSingleton<UIManagerT>.Singleton;
+                        IapManager.instance.InPurchasing(goldInfo);
                     }
                 }
             }
@@ -672,7 +676,18 @@ public class GaragePanel : MonoBehaviour
                  {
                      AdManager.instance.PlayVideo(AdManager.ADDMONEY_TYPE, (int code) =>
                      {
-
+                         // Paid by PlayerData's free-coin rules: the fifth claim starts a day's wait.
+                         if (PlayerData.instance.CanGetFReeCoin())
+                         {
+                             PlayerData.instance.gold += FREE_COIN_GOLD;
+                             PlayerData.instance.totalFreeCoin++;
+                             PlayerData.instance.freeCoinIntervalTime = DateTime.Now.AddMinutes(30);
+                             if (PlayerData.instance.totalFreeCoin >= 5)
+                             {
+                                 PlayerData.instance.totalFreeCoin = 0;
+                                 PlayerData.instance.freeCoinTime = DateTime.Now;
+                             }
+                         }
                      });
                  }
                  else

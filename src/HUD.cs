@@ -6,9 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using PathologicalGames;
 using ClientCore;
-using UnityEngine.Events;
-using cn.sharesdk.unity3d;
-using ProtoMessage;
 
 public class HUD : WWindow
 {
@@ -633,7 +630,7 @@ public class HUD : WWindow
         if (GameStateManager.state != GameState.Finished)
         {
             SoundManger.instance.PlayCountDownSound(false);
-            AdManager.instance.ShowInterstital(AlneNorAd.PAGE_PAUSE);
+            AdManager.instance.ShowInterstitial(AlneNorAd.PAGE_PAUSE);
             AdManager.instance.curAd.ShowBanner(AlneNorAd.TOP, AlneNorAd.PAGE_PAUSE);
             ShowNative();
             // Timescale 0 freezes WaitForSeconds and physics. That is why the resume countdown
@@ -1143,6 +1140,7 @@ public class HUD : WWindow
 
     public void ShowWind(bool active)
     {
+        windGo.SetActive(active);
     }
 
     public void StartNewBie(Action onEnd)
@@ -1153,8 +1151,8 @@ public class HUD : WWindow
 
     public void OnApplicationFocus(bool focus)
     {
-        // When the app regains focus while a rating is pending, 500 gold is awarded and the prompt
-        // is turned off. Nothing shown here sets _rating to true.
+        // When the app regains focus while a rating is pending (OnRate left for the store page),
+        // 500 gold is awarded and the prompt is turned off.
         if (focus && _rating)
         {
             rateGO.gameObject.SetActive(false);
@@ -1166,6 +1164,8 @@ public class HUD : WWindow
     [ComBind]
     public void OnRate()
     {
+        _rating = true;
+        Application.OpenURL("market://details?id=" + Application.identifier);
     }
     [ComBind]
     public void OnCloseRate()

@@ -1,0 +1,34 @@
+using ClientCore;
+using UnityEngine;
+
+// The main menu: when the bike in use changes, the preview bike is replaced at the same angle.
+public class MainPanel : MonoBehaviour
+{
+    public static MainPanel instance
+    {
+        get { return TSingletonn<MainPanel>.Instance; }
+    }
+
+    public bool changebike;
+
+    void Update()
+    {
+        if (!changebike)
+        {
+            return;
+        }
+        changebike = false;
+        GameObject old = PlayerData.instance.curPreviewMotor;
+        Vector3 angles = new Vector3(0f, 120f, 0f);
+        if (old != null)
+        {
+            angles = old.transform.localEulerAngles;
+            Destroy(old);
+        }
+        VehicleInfo vehicle = PlayerData.instance.curVehicle;
+        if (vehicle != null)
+        {
+            VehicleManager.instance.LoadPreviewModel(vehicle.cfg, angles);
+        }
+    }
+}
