@@ -37,7 +37,9 @@ public static class Scenes
         new GameObject("bike_Scroll").AddComponent<ScrollRect>();
         new GameObject("MainPanel").AddComponent<MainPanel>();
         new GameObject("GarageInfos").AddComponent<GarageInfos>();
-        var garage = new GameObject("GaragePanel").AddComponent<GaragePanel>();
+        var garagePanel = new GameObject("GaragePanel");
+        garagePanel.AddComponent<AnimationTools>();
+        GaragePanel garage = garagePanel.AddComponent<GaragePanel>();
         garage.attrBars = new UIEnergyBar[3];
         garage.upgradeItems = new VehicleUpgradeItem[3];
         garage.typeHighLight = new GameObject[3];

@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace ClientCore
 {
+    // Kinds of pooled prefab.
     public enum PREFAB_TYPE
     {
         EFFECT,

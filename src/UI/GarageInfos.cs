@@ -5,6 +5,7 @@ using UnityEngine;
 // The garage's list for the current tab: the bikes, or the gloves, each owned or affordable or not.
 public class GarageInfos : MonoBehaviour
 {
+    // One entry of the list.
     public class Item
     {
         public int id;

@@ -1,6 +1,7 @@
 using ClientCore;
 using UnityEngine.UI;
 
+// What the free-bike window's button does: take the free ride, or buy the bike.
 public enum TryFreeBkeState
 {
     Show,
