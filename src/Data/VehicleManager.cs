@@ -21,7 +21,8 @@ public class VehicleCfgInfo
     public int life;
     public int[] startAttr;
     public int[] maxAttr;
-    public int[] maxLevelAttr;
+    // A float, so the ride's attribute (BikeControlEx.GetCurAttr) divides in float as the garage does.
+    public float[] maxLevelAttr;
 
     /// <summary>A newly owned bike of this kind, every attribute at level 0.</summary>
     public VehicleInfo CreateVehicle()
@@ -120,7 +121,7 @@ public class VehicleManager
             cfg.life = ConfigTable.Int(row[4]);
             cfg.startAttr = ConfigTable.Ints(row[5]);
             cfg.maxAttr = ConfigTable.Ints(row[6]);
-            cfg.maxLevelAttr = ConfigTable.Ints(row[7]);
+            cfg.maxLevelAttr = System.Array.ConvertAll(ConfigTable.Ints(row[7]), level => (float)level);
             _vehicleInfos.Add(cfg);
         }
         foreach (string[] row in ConfigTable.Rows("vehicle_levelup"))
