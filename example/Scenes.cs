@@ -40,6 +40,8 @@ public static class Scenes
         var garagePanel = new GameObject("GaragePanel");
         garagePanel.AddComponent<AnimationTools>();
         GaragePanel garage = garagePanel.AddComponent<GaragePanel>();
+        garage.lockPanel = Child(garagePanel, "lockPanel");
+        garage.btnBuy = Child(garage.lockPanel, "btnBuy");
         garage.attrBars = new UIEnergyBar[3];
         garage.upgradeItems = new VehicleUpgradeItem[3];
         garage.typeHighLight = new GameObject[3];
@@ -56,7 +58,10 @@ public static class Scenes
         bike.transform.position = new Vector3(1.5f, 0f, 0f);
         BikeControlEx control = bike.AddComponent<BikeControlEx>();
         bike.AddComponent<CameraControl>();
-        bike.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 2f);
+        // The bike's box reaches frontLength (7) ahead, as BikeControlEx reckons its contacts.
+        BoxCollider box = bike.AddComponent<BoxCollider>();
+        box.center = new Vector3(0f, 0f, 3f);
+        box.size = new Vector3(0.8f, 1.5f, 8f);
         GameObject steer = Child(bike, "bikeSteer");
         steer.AddComponent<MeshRenderer>();
         control.bikeSteer = steer.transform;

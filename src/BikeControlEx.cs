@@ -588,9 +588,6 @@ public class BikeControlEx : MonoBehaviour
 
 
         _hitPos = position;
-        // The x offset cancels out, so the saved restore position sits at world x 0 at the hit's
-        // height and depth.
-        lastLocalPos = _hitPos + new Vector3(-_hitPos.x, 0, 0);           
         if (vehicle.isOnOppositeLane)
         {
             Crash();
@@ -770,6 +767,7 @@ public class BikeControlEx : MonoBehaviour
             // After a crash the bike is placed at x 1.5 and the starting height, keeping its
             // distance along the road.
             this._trans.position = new Vector3(1.5f, _initPos.y, posZ);
+            lastLocalPos = _trans.localPosition;
             motorRotation = 0f;
             steerAmount = 0f;
             bikeSteer.localRotation = _steerRotation;

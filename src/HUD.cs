@@ -1155,6 +1155,7 @@ public class HUD : WWindow
         // 500 gold is awarded and the prompt is turned off.
         if (focus && _rating)
         {
+            _rating = false;
             rateGO.gameObject.SetActive(false);
             PlayerData.instance.gold += 500;
             PlayerData.instance.canRate = false;

@@ -257,15 +257,15 @@ public class PlayerData
 		{
 			// The first call does the one-time setup of the timers and is ignored after that. The
 			// special-package time is set 24, 36, 48 or 60 hours ahead: (0..3 + 2) * 12. The
-			// free-coin time is set 24 hours back, so CanGetFReeCoin's 24-hour check passes
-			// straight away.
+			// free-coin times are set 25 and 1 hours back, beyond the float's rounding of the stored
+			// ticks, so CanGetFReeCoin's checks pass straight away.
 			if (!PlayerPrefs.HasKey(FIRST_START_TIME_KEY))
 			{
 				int hour = (UnityEngine.Random.Range(0, 4)+2) * 12;
 				instance.specailPackageTime = DateTime.Now.AddHours(hour);
 				instance.goldPackageTime = DateTime.Now;
-				instance.freeCoinTime = DateTime.Now.AddHours(-24.0D);
-				instance.freeCoinIntervalTime = DateTime.Now;
+				instance.freeCoinTime = DateTime.Now.AddHours(-25.0D);
+				instance.freeCoinIntervalTime = DateTime.Now.AddHours(-1.0D);
 				instance.luckyTaskTime = DateTime.UtcNow;
 				PlayerPrefs.SetFloat(FIRST_START_TIME_KEY, value.ToFileTimeUtc());
 				PlayerPrefs.SetFloat(LAST_START_TIME_KEY, value.ToFileTimeUtc());
@@ -358,7 +358,8 @@ public class PlayerData
 			if (PlayerPrefs.HasKey(FREE_COIN_TIME_KEY))
 			{
 				float value = PlayerPrefs.GetFloat(FREE_COIN_TIME_KEY);
-				return DateTime.FromFileTimeUtc((long)value);
+				// Read back as local time: CanGetFReeCoin compares it with DateTime.Now.
+				return DateTime.FromFileTimeUtc((long)value).ToLocalTime();
 			}
 			return DateTime.Now;
 		}
@@ -375,7 +376,8 @@ public class PlayerData
 			if (PlayerPrefs.HasKey(FREE_COIN_INTERVAL_TIME_KEY))
 			{
 				float value = PlayerPrefs.GetFloat(FREE_COIN_INTERVAL_TIME_KEY);
-				return DateTime.FromFileTimeUtc((long)value);
+				// Read back as local time: CanGetFReeCoin compares it with DateTime.Now.
+				return DateTime.FromFileTimeUtc((long)value).ToLocalTime();
 			}
 			return DateTime.Now;
 		}

@@ -423,7 +423,7 @@ public class UISettlement : MonoBehaviour {
                     // Dusk adds 10% to the gold paid, rounded up. Example: 95 base gold gives
                     // Ceiling(104.5) = 105. The label keeps the unrounded base and only the
                     // multiplier text changes.
-                    totalGold = (int)Math.Ceiling((double)totalGold * 1.1);
+                    totalGold = (int)Math.Ceiling(totalGold * 1.1m);
                     // jinbijiacheng accumulates every multiplier applied this run, for example 1.1
                     // × 2 = 2.2 after double coin. It only ever multiplies, so its starting value
                     // of 1 must not be reset between these steps.
@@ -434,7 +434,7 @@ public class UISettlement : MonoBehaviour {
                 }
                 else if (LevelManager.instance.curLevel.sceneTime == SceneTime.Night)
                 {
-                    totalGold = (int)Math.Ceiling((double)totalGold * 1.2);
+                    totalGold = (int)Math.Ceiling(totalGold * 1.2m);
                     jinbijiacheng *= 1.2f;
 
                     doubleCoinObj.SetActive(true);
@@ -829,13 +829,19 @@ public class UISettlement : MonoBehaviour {
             Umeng.Analytics.Event("PlayVideo", "ADDMONEY");
             AdManager.instance.PlayVideo(AdManager.ADDMONEY_TYPE, (int adValue) =>
             {
+                // The watched video doubles the reward, which is paid here.
+                totalGold *= 2;
+                jinbijiacheng *= 2;
                 HaveDoubleCoin();
+                PlayerData.instance.gold += totalGold;
+                PlayerData.instance.diamond += missionDiamond;
+                PlayerData.instance.totalGold += totalGold;
+                PlayerData.instance.totalDiamond += missionDiamond;
                 AdManager.instance.curAd.ShowBanner(AlneNorAd.BOTTOM, AlneNorAd.PAGE_LEVEL);
             });
         }, () =>
         {
-            // Decline path: pays the unmultiplied reward. The video path only runs HaveDoubleCoin,
-            // which changes totalGold and the display.
+            // Decline path: pays the unmultiplied reward.
             PlayerData.instance.gold += totalGold;
             PlayerData.instance.diamond += missionDiamond;
             PlayerData.instance.totalGold += totalGold;

@@ -88,6 +88,10 @@ public class LevelManager : MonoBehaviour
                 PlayerData.instance.newBieBuyMotor = true;
             });
         }
+        else if (!data.guideOverTake)
+        {
+            _hud.ShowGuideOverTake();
+        }
         _hud.ShowLevelInfo(true, curLevel.group);
         // A flag per stage; the last one is the finish.
         List<float> stages = new List<float>();

@@ -13,7 +13,8 @@ public class MainPanel : MonoBehaviour
 
     void Update()
     {
-        if (!changebike)
+        // The garage shows its own preview: the main menu reloads once the garage is closed.
+        if (!changebike || (GaragePanel.instance != null && GaragePanel.instance.isActiveAndEnabled))
         {
             return;
         }
