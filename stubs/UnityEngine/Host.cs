@@ -16,7 +16,6 @@ namespace UnityEngine
         static readonly List<GameObject> _objects = new List<GameObject>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         static readonly List<InvokeCall> _invokes = new List<InvokeCall>();
-        static readonly List<(Object obj, float time)> _destroyLater = new List<(Object, float)>();
         static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
         static readonly HashSet<(int, int)> _contacts = new HashSet<(int, int)>();
         static List<Component> _pending;
@@ -33,7 +32,7 @@ namespace UnityEngine
         {
             if (dataPath != null) Application.SetDataPath(dataPath);
             foreach (GameObject g in _objects.ToArray()) if (g.transform.parent == null) DestroyObject(g);
-            _objects.Clear(); _coroutines.Clear(); _invokes.Clear(); _destroyLater.Clear(); _contacts.Clear();
+            _objects.Clear(); _coroutines.Clear(); _invokes.Clear(); _contacts.Clear();
             _pending = null; _pendingScene = null; activeScene = "";
             Time.Reset();
             Input.Clear();
@@ -62,7 +61,6 @@ namespace UnityEngine
             RunInvokes();
             Broadcast("LateUpdate");
             RunCoroutines(true);
-            foreach (var d in _destroyLater.Where(d => d.time <= Time.time).ToList()) { _destroyLater.Remove(d); Object.Destroy(d.obj); }
         }
 
         public static void Run(float seconds, float dt = 1f / 60f)
@@ -91,8 +89,7 @@ namespace UnityEngine
             _pendingScene = name;
         }
 
-        /// <summary>Loads a requested scene now, as the next frame would.</summary>
-        public static void LoadPendingScene()
+        static void LoadPendingScene()
         {
             string name = _pendingScene;
             _pendingScene = null;
@@ -186,8 +183,6 @@ namespace UnityEngine
             _invokes.RemoveAll(i => i.owner == (object)c);
         }
 
-        internal static void DestroyLater(Object obj, float delay) => _destroyLater.Add((obj, Time.time + delay));
-
         // ---- messages ----
 
         static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
@@ -268,9 +263,7 @@ namespace UnityEngine
                 co.frame = Time.frameCount;
                 object y = top.Current;
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-                co.wait = y is WaitForSeconds w ? new WaitForSeconds(Time.time + w.seconds)
-                    : y is WaitForSecondsRealtime r ? new WaitForSecondsRealtime(Time.realtimeSinceStartup + r.seconds)
-                    : y;
+                co.wait = y is WaitForSeconds w ? new WaitForSeconds(Time.time + w.seconds) : y;
                 return;
             }
             co.done = true;
@@ -286,7 +279,6 @@ namespace UnityEngine
                 if (!endOfFrame && w == null && co.frame == Time.frameCount) continue;
                 bool ready = endOfFrame ? w is WaitForEndOfFrame
                     : w is WaitForSeconds s ? Time.time >= s.seconds
-                    : w is WaitForSecondsRealtime r ? Time.realtimeSinceStartup >= r.seconds
                     : w is Coroutine other ? other.done
                     : !(w is WaitForEndOfFrame);
                 if (ready) Advance(co);
@@ -298,9 +290,6 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             _invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            _invokes.Any(i => i.owner == (object)owner && i.method == method);
 
         static void RunInvokes()
         {
@@ -335,7 +324,7 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static T Clone<T>(T original, Vector3? position, Quaternion? rotation, Transform parent) where T : Object
+        internal static T Clone<T>(T original) where T : Object
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
@@ -350,12 +339,8 @@ namespace UnityEngine
             {
                 root = CopyTree(source, map);
                 root.name = source.name + "(Clone)";
-                if (parent != null) root.transform.SetParent(parent, false);
-                if (parent == null || position != null)
-                {
-                    root.transform.position = position ?? source.transform.position;
-                    root.transform.rotation = rotation ?? source.transform.rotation;
-                }
+                root.transform.position = source.transform.position;
+                root.transform.rotation = source.transform.rotation;
                 foreach (var pair in map.ToArray())
                     if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
             }, false);
@@ -366,7 +351,7 @@ namespace UnityEngine
         {
             bool asset = buildingAsset;
             buildingAsset = false;
-            var g = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            var g = new GameObject(src.name) { tag = src.tag };
             buildingAsset = asset;
             if (src.transform is RectTransform) g.EnsureRectTransform();
             g.SetActive(src.activeSelf);

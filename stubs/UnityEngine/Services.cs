@@ -16,10 +16,8 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime => realtimeSinceStartup;
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
@@ -34,16 +32,10 @@ namespace UnityEngine
         internal static void Reset() { deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0; timeScale = 1; frameCount = 0; }
     }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
-
     public static class Application
     {
         public static int targetFrameRate = -1;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
         public static string identifier => Environment.GetEnvironmentVariable("GAME_BUNDLE_ID") ?? "com.example.motorbike";
-        /// <summary>The last URL the game opened (the store page, say); nothing is opened here.</summary>
-        public static string lastOpenedURL;
         static string _dataPath;
 
         /// <summary>The save folder: GAME_DATA_DIR when set, else ./savedata; Host.SetDataPath overrides it.</summary>
@@ -59,8 +51,8 @@ namespace UnityEngine
 
         internal static void SetDataPath(string dir) { _dataPath = dir; }
 
-        public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); }
+        /// <summary>Opens a page (the store, say): only logged here.</summary>
+        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 
     public static class Screen
@@ -73,7 +65,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public enum KeyCode { None, Escape, Space, Return, LeftArrow, RightArrow, UpArrow, DownArrow }
@@ -124,7 +115,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
         public static void SetFloat(string key, float value) => Set(key, value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Set(key, value ?? "");
@@ -146,7 +136,6 @@ namespace UnityEngine
             if (_echo) Console.WriteLine("[log] " + message);
         }
         public static void LogWarning(object message) => Log("warning: " + message);
-        public static void LogError(object message) => Log("error: " + message);
     }
 
     /// <summary>Loads from the project's Resources folder; missing art comes back as a blank placeholder.</summary>
@@ -189,16 +178,14 @@ namespace UnityEngine
     }
 
     public class Texture : Object { }
-    public class Texture2D : Texture { }
     public class Sprite : Object { }
-    public class AudioClip : Object { public float length; }
+    public class AudioClip : Object { }
 
     public class Material : Object
     {
         readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public void SetColor(string property, Color value) => _colors[property] = value;
         public Color GetColor(string property) => _colors.TryGetValue(property, out Color c) ? c : Color.white;
         public void SetTexture(string property, Texture value) => _textures[property] = value;
@@ -210,7 +197,6 @@ namespace UnityEngine
         public bool enabled = true;
         public Material[] materials = { new Material { name = "material" } };
         public Material material { get { return materials[0]; } set { materials[0] = value; } }
-        public Material sharedMaterial { get { return materials[0]; } set { materials[0] = value; } }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
@@ -239,29 +225,19 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool loop, mute, playOnAwake;
+        public float volume = 1f;
+        public bool loop;
         public bool isPlaying;
-        public int playCount;
-        public void Play() { isPlaying = true; playCount++; }
-        public void PlayOneShot(AudioClip c) { playCount++; }
+        public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
     }
 
     public class Animation : Behaviour
     {
-        public string lastPlayed;
-        public bool Play(string name) { lastPlayed = name; return true; }
-        public bool Play() => true;
+        public bool Play(string name) => true;
     }
 
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity;
-        public bool isKinematic, useGravity = true;
-    }
+    public class Rigidbody : Component { }
 
     /// <summary>An axis-aligned box at the object's position; overlaps start trigger contacts.</summary>
     public class Collider : Behaviour
@@ -290,7 +266,6 @@ namespace UnityEngine
     }
 
     public class WaitForSeconds { public readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public class WaitForSecondsRealtime { public readonly float seconds; public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; } }
     public class WaitForEndOfFrame { }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
@@ -300,28 +275,17 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 
     /// <summary>A Java class on Android; there is no Android VM here, so calls do nothing.</summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string _className;
         public AndroidJavaObject(string className, params object[] args) { _className = className; }
         public void CallStatic(string methodName, params object[] args) => Debug.Log("AndroidJavaObject " + _className + "." + methodName + " (no Android VM)");
-        public void Call(string methodName, params object[] args) => CallStatic(methodName, args);
-        public void Dispose() { }
     }
 }
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public class UnityEvent
-    {
-        readonly List<UnityAction> _listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) => _listeners.Add(call);
-        public void RemoveAllListeners() => _listeners.Clear();
-        public void Invoke() { foreach (UnityAction a in _listeners.ToArray()) a(); }
-    }
 }
 
 namespace UnityEngine.SceneManagement

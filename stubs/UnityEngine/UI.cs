@@ -1,7 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI) and TextMeshPro components: they hold what the game sets
 // and reads (text, colour, sprite, value, interactable); nothing is drawn.
-using UnityEngine.Events;
-
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
@@ -24,7 +22,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Image : MaskableGraphic
@@ -38,11 +35,7 @@ namespace UnityEngine.UI
         public bool interactable = true;
     }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
     public class Slider : Selectable
     {
