@@ -89,6 +89,17 @@ public class SettlementTests
         Assert.False(D.onLuckyTask); // the lucky task clears itself
     }
 
+    [Fact] // issue 11
+    public void A_ridden_mode_level_keeps_the_first_clear_prize_of_the_next_mission_level()
+    {
+        Ride(111);
+        D.curLevel = 2;
+        LevelManager.instance.ResetLevel();
+        Assert.True(Plays(2));
+        HUD.instance.settlement.Show(true, 140, 0, 30);
+        Assert.Equal((1400, 1, 2), (D.gold, D.diamond, D.GetLastUnlockLevel())); // 140 + first clear 260
+    }
+
     [Fact]
     public void Progress_moves_to_60_from_group_59()
     {

@@ -65,7 +65,11 @@ public class LevelManager : MonoBehaviour
         GameStateManager.state = GameState.Finished;
         PlayerData data = PlayerData.instance;
         curLevel = LevelInfo.GetLevelInfo(data.onLuckyTask ? data.luckyLevelId : data.curLevel);
-        data.UnlockLevel(data.curLevel);
+        // Only mission groups (1..60) are kept in the unlocked list; mode levels (111+) stay out.
+        if (data.curLevel <= 60)
+        {
+            data.UnlockLevel(data.curLevel);
+        }
         data.reviveCount = 0;
         data.diamodReviveCount = 0;
         time = curLevel.time;
