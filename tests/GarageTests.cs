@@ -97,6 +97,22 @@ public class GarageTests
         Assert.Equal(50, PlayerData.instance.gold);
     }
 
+    [Theory] // issue 12: bike 5 through the novice pack window, bike 10 through its own pack
+    [InlineData(5)]
+    [InlineData(10)]
+    public void A_bike_bought_in_app_shows_as_owned(int bike)
+    {
+        PlayerData data = TestGame.Boot();
+        GaragePanel g = Enter();
+        while (g._curId < bike) g.OnNext();
+        Billing.BillingService.SetTestPayment(true);
+        g.OnBuy();
+        if (bike == 5) GameObject.Find("NoviceIapPanel").GetComponent<UIIapPackWnd>().OnBuy();
+        Assert.NotNull(data.GetBoughtVehicle(bike));
+        Assert.False(g.btnBuy.activeInHierarchy);
+        Assert.False(data.garageBuyNovicePacage);
+    }
+
     [Fact]
     public void New_player_guide_buys_bike_1_upgrades_once_and_ends()
     {

@@ -100,6 +100,27 @@ public class PurchaseTests
         Assert.Equal(id, info.id);
     }
 
+    [Theory] // issue 12: iap.csv 21 novice 1.99 (5000 gold, 20 diamonds, bike 5), 26 recommend, 27 special
+    [InlineData("NoviceIapPanel", 21, "$ 1.99", 5000, 20)]
+    [InlineData("RecommenIapPanel", 26, "$ 2.99", 20000, 50)]
+    [InlineData("SpecialIapPanel", 27, "$ 1.99", 30000, 0)]
+    public void A_pack_window_shows_its_price_counts_a_close_and_buys_its_pack(string window, int pack, string price, int gold, int diamonds)
+    {
+        PlayerData d = TestGame.Boot();
+        UIIapPackWnd wnd = UIManagerT.Singleton.ShowWindow(window).GetComponent<UIIapPackWnd>();
+        Host.Step();
+        Assert.Equal(price, wnd.txtPrice.text);
+        wnd.OnClose();
+        Assert.Equal(1, PlayerPrefs.GetInt(PlayerData.PLAYERCLOSEPACKAGE + pack));
+        int gold0 = d.gold;
+        wnd.OnBuy();                                 // unpaid
+        Assert.Equal((gold0, 0, 1), (d.gold, d.diamond, PlayerPrefs.GetInt(PlayerData.PAYFAIL + pack)));
+        Billing.BillingService.SetTestPayment(true);
+        wnd.OnBuy();
+        Assert.Equal((gold0 + gold, diamonds, pack != 21), (d.gold, d.diamond, d.noviceIap));
+        Assert.False(wnd.gameObject.activeSelf);
+    }
+
     static PlayerData Garage()
     {
         PlayerData data = TestGame.Boot();

@@ -9,6 +9,7 @@ public enum IapType
     CarTenUnlock = 24,
     UnlockMotorGetKey = 25,
     RecommendPack = 26,
+    SpecialPack = 27,
 }
 
 /// <summary>An in-app pack from config/iap: its store product, price in dollars and what it grants.</summary>
@@ -139,6 +140,9 @@ public class IapManager
         Billing.BillingService.Pay(info.productId, info.price, paid =>
         {
             PlayerData data = PlayerData.instance;
+            // Bikes 5 and 10 bought in-app from the garage: the garage shows the bike owned.
+            bool garageBike = data.garageBuyNovicePacage;
+            data.garageBuyNovicePacage = false;
             if (!paid)
             {
                 data.ADDPayFailedCountWithIapID(info.id);
@@ -162,6 +166,10 @@ public class IapManager
             if (info.id == (int)IapType.NovicePack)
             {
                 data.noviceIap = false;
+            }
+            if (garageBike && GaragePanel.instance != null)
+            {
+                GaragePanel.instance.Refresh(GaragePanel.instance._curId);
             }
 
             if (data.hudIsBuyingDiamond)
