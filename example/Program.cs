@@ -19,7 +19,7 @@ public static class Program
         Say("boot", "globals " + (LevelManager.instance != null) + ", gold " + data.gold + ", diamonds " + data.diamond
             + ", streak " + data.continueStartDay + ", new player " + data.newBie + ", novice pack flagged " + data.showNovicePacke);
 
-        SceneManager.LoadScene(Scenes.Garage);
+        Entry().OnGarage();
         Host.Run(0.5f);
         GaragePanel garage = GaragePanel.instance;
         for (int i = 0; i < 3; i++)
@@ -29,7 +29,9 @@ public static class Program
             garage.OnNext();
         }
 
-        SceneManager.LoadScene(Scenes.Level);
+        garage.BackToEntryScene();
+        Host.Step();
+        Entry().OnPlay();
         Host.Step();
         Host.RunUntil(() => GameStateManager.state == GameState.Running, 10f);
         LevelInfo level = LevelManager.instance.curLevel;
@@ -39,7 +41,22 @@ public static class Program
             + ", now gold " + data.gold + " diamonds " + data.diamond + ", exp " + data.playerExp + ", next level " + data.curLevel
             + ", new player " + data.newBie);
 
-        HUD.instance.settlement.OpenGarage();
+        // After a level-up, the window of the bike it unlocks leads to the garage on that bike; else the settlement's garage button.
+        UISettlement settlement = HUD.instance.settlement;
+        if (settlement.levelupPanel.isIn)
+        {
+            settlement.HideLevelUPPanel();
+        }
+        UIShowBikeWnd showBike = UnityEngine.Object.FindObjectOfType<UIShowBikeWnd>();
+        if (showBike != null && !data.newBieBuyMotor)
+        {
+            Say("new bike", showBike.txtName.text + ": price " + showBike.txtPrice.text + ", level " + showBike.txtLevel.text);
+            showBike.OnButton();
+        }
+        else
+        {
+            settlement.OpenGarage();
+        }
         Host.Run(0.5f);
         garage = GaragePanel.instance;
         if (data.newBieBuyMotor)
@@ -50,8 +67,12 @@ public static class Program
             Say("guide", "bike " + data.curVehicle.id + " bought, speed level " + data.curVehicle.attrLevel[0] + ", gold " + data.gold
                 + ", guide over " + !data.newBieBuyMotor);
         }
-        Say("garage", "gold " + data.gold + ", bikes owned: " + string.Join(",", new[] { 1, 2, 3 }.Where(id => data.GetBoughtVehicle(id) != null)));
+        Say("garage", "on bike " + garage._curId + " (models shown " + UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("motors/"))
+            + "), gold " + data.gold + ", bikes owned: " + string.Join(",", new[] { 1, 2, 3 }.Where(id => data.GetBoughtVehicle(id) != null)));
     }
+
+    /// <summary>The Entry screen, whose buttons lead to the garage and the level.</summary>
+    static Bootstrap Entry() => UnityEngine.Object.FindObjectOfType<Bootstrap>();
 
     /// <summary>Holds the throttle and keeps to the free lane until the settlement opens, reporting every few seconds.</summary>
     static void Ride(float reportEvery)

@@ -45,6 +45,15 @@ public static class Scenes
         garage.attrBars = new UIEnergyBar[3];
         garage.upgradeItems = new VehicleUpgradeItem[3];
         garage.typeHighLight = new GameObject[3];
+        // Shown only inside the garage's guides.
+        garage.guideUpAttribute = Child(garagePanel, "guideUpAttribute");
+        garage.guideBuyMotor = Child(garagePanel, "guideBuyMotor");
+        garage.guideChangeGarageType = Child(garagePanel, "guideChangeGarageType");
+        garage.ignoreEventBg = Child(garagePanel, "ignoreEventBg");
+        foreach (GameObject guide in new[] { garage.guideUpAttribute, garage.guideBuyMotor, garage.guideChangeGarageType, garage.ignoreEventBg })
+        {
+            guide.SetActive(false);
+        }
     }
 
     static void BuildLevel()

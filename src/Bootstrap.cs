@@ -1,6 +1,7 @@
 using ClientCore;
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 public class Bootstrap : WWindow
 {
     public Transform globalTrans;
@@ -45,6 +46,19 @@ public class Bootstrap : WWindow
 
     private void Update()
     {
+    }
+
+    // The Entry screen's buttons: play the current level, or open the garage.
+    [ComBind]
+    public void OnPlay()
+    {
+        SceneManager.LoadScene("Level");
+    }
+
+    [ComBind]
+    public void OnGarage()
+    {
+        SceneManager.LoadScene("StartGarage");
     }
 
 }

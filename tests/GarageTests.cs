@@ -97,6 +97,18 @@ public class GarageTests
         Assert.Equal(50, PlayerData.instance.gold);
     }
 
+    [Fact] // issue 13
+    public void The_Entry_garage_button_opens_on_the_model_of_the_bike_in_use()
+    {
+        PlayerData data = TestGame.Boot();
+        data.Buy(VehicleManager.instance.GetVehicleInfo(2));
+        data.curUseVehicle = 2;
+        UnityEngine.Object.FindObjectOfType<Bootstrap>().OnGarage();
+        Host.Step();
+        Assert.Equal(2, GaragePanel.instance._curId);
+        Assert.Equal(new[] { "motors/motor_2(Clone)" }, Models());
+    }
+
     [Theory] // issue 12: bike 5 through the novice pack window, bike 10 through its own pack
     [InlineData(5)]
     [InlineData(10)]

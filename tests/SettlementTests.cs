@@ -220,6 +220,18 @@ public class SettlementTests
         if (shown) Assert.Equal(2, UI.ShowWindow("ShowBike").GetComponent<UIShowBikeWnd>().carId);
     }
 
+    [Fact] // issue 13
+    public void The_new_bike_window_opens_the_garage_on_that_bike()
+    {
+        UISettlement s = Ride(2);
+        s.Show(false, 0, 0, 30, 0, 0, 0, 2500); // exp 1000: level 2 unlocks bike 2
+        Host.Run(3.1f);
+        s.HideLevelUPPanel();
+        UI.ShowWindow("ShowBike").GetComponent<UIShowBikeWnd>().OnButton();
+        Host.Step();
+        Assert.Equal((2, false, true), (GaragePanel.instance._curId, D.buyBike, D.enterGarage));
+    }
+
     [Theory]
     [InlineData(TryFreeBkeState.Show)]
     [InlineData(TryFreeBkeState.Buy)]

@@ -1,7 +1,7 @@
 using ClientCore;
 using UnityEngine;
 
-// The main menu: when the bike in use changes, the preview bike is replaced at the same angle.
+// The main menu: it shows the bike in use; when that changes, the preview bike is replaced at the same angle.
 public class MainPanel : MonoBehaviour
 {
     public static MainPanel instance
@@ -10,6 +10,16 @@ public class MainPanel : MonoBehaviour
     }
 
     public bool changebike;
+
+    // Before GaragePanel.Start, which takes this model (PlayerData.curPreviewMotor) as the one on show.
+    void Awake()
+    {
+        VehicleInfo vehicle = PlayerData.instance.curVehicle;
+        if (vehicle != null)
+        {
+            VehicleManager.instance.LoadPreviewModel(vehicle.cfg, new Vector3(0f, 120f, 0f));
+        }
+    }
 
     void Update()
     {

@@ -19,4 +19,13 @@ public class UIShowBikeWnd : WWindow
         txtPrice.text = cfg.gold + "";
         txtLevel.text = cfg.level + "";
     }
+
+    // Opens the garage on the bike the new level unlocks (GaragePanel.Start reads buyBike).
+    [ComBind]
+    public void OnButton()
+    {
+        gameObject.SetActive(false);
+        PlayerData.instance.buyBike = true;
+        HUD.instance.settlement.OpenGarage();
+    }
 }
