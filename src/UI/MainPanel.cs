@@ -14,11 +14,7 @@ public class MainPanel : MonoBehaviour
     // Before GaragePanel.Start, which takes this model (PlayerData.curPreviewMotor) as the one on show.
     void Awake()
     {
-        VehicleInfo vehicle = PlayerData.instance.curVehicle;
-        if (vehicle != null)
-        {
-            VehicleManager.instance.LoadPreviewModel(vehicle.cfg, new Vector3(0f, 120f, 0f));
-        }
+        LoadBikeInUse(new Vector3(0f, 120f, 0f));
     }
 
     void Update()
@@ -36,6 +32,11 @@ public class MainPanel : MonoBehaviour
             angles = old.transform.localEulerAngles;
             Destroy(old);
         }
+        LoadBikeInUse(angles);
+    }
+
+    void LoadBikeInUse(Vector3 angles)
+    {
         VehicleInfo vehicle = PlayerData.instance.curVehicle;
         if (vehicle != null)
         {
