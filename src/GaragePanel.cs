@@ -820,7 +820,7 @@ public class GaragePanel : MonoBehaviour
         GetComponent<AnimationTools>().Trigger("Hide");
         // Leaving the garage restores the model of the bike in use, in case another one was being
         // previewed.
-        LoadMotor(PlayerData.instance.curVehicle.cfg);
+        LoadMotor(VehicleManager.instance.GetVehicleInfo(PlayerData.instance.curUseVehicle));
     }
 
 }

@@ -101,12 +101,18 @@ public class GarageTests
     public void The_Entry_garage_button_opens_on_the_model_of_the_bike_in_use()
     {
         PlayerData data = TestGame.Boot();
-        data.Buy(VehicleManager.instance.GetVehicleInfo(2));
-        data.curUseVehicle = 2;
-        UnityEngine.Object.FindObjectOfType<Bootstrap>().OnGarage();
-        Host.Step();
-        Assert.Equal(2, GaragePanel.instance._curId);
-        Assert.Equal(new[] { "motors/motor_2(Clone)" }, Models());
+        foreach (int bike in new[] { 1, 2 })         // a new player on bike 1, then an owner riding bike 2
+        {
+            if (bike == 2) { data.Buy(VehicleManager.instance.GetVehicleInfo(2)); data.curUseVehicle = 2; }
+            UnityEngine.Object.FindObjectOfType<Bootstrap>().OnGarage();
+            Host.Step();
+            Assert.Equal(bike, GaragePanel.instance._curId);
+            Assert.Equal(new[] { $"motors/motor_{bike}(Clone)" }, Models());
+            GaragePanel.instance.BackToMain();
+            Assert.Equal(new[] { $"motors/motor_{bike}(Clone)" }, Models());
+            GaragePanel.instance.BackToEntryScene();
+            Host.Step();
+        }
     }
 
     [Theory] // issue 12: bike 5 through the novice pack window, bike 10 through its own pack

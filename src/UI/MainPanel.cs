@@ -37,10 +37,6 @@ public class MainPanel : MonoBehaviour
 
     void LoadBikeInUse(Vector3 angles)
     {
-        VehicleInfo vehicle = PlayerData.instance.curVehicle;
-        if (vehicle != null)
-        {
-            VehicleManager.instance.LoadPreviewModel(vehicle.cfg, angles);
-        }
+        VehicleManager.instance.LoadPreviewModel(VehicleManager.instance.GetVehicleInfo(PlayerData.instance.curUseVehicle), angles);
     }
 }
