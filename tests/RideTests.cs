@@ -7,17 +7,7 @@ using Xunit;
 
 public class RideTests
 {
-    static BikeControlEx Ride(Action<PlayerData> setup)
-    {
-        PlayerData d = TestGame.Boot();
-        d.newBie = false;
-        d.Buy(VehicleManager.instance.GetVehicleInfo(1));
-        d.curLevel = 2;
-        setup(d);
-        TestGame.Load(Scenes.Level);
-        Assert.True(Host.RunUntil(() => GameStateManager.state == GameState.Running, 10f));
-        return BikeControlEx.instance;
-    }
+    static BikeControlEx Ride(Action<PlayerData> setup) => TestGame.Race(2, setup);
 
     // A car at (bike x + dx, bike z + dz); back > 0 moves its collider that far behind its posZ.
     static VehicleObject Car(float dx, float dz, float speed, bool opposite = false, float back = 0)

@@ -37,13 +37,14 @@ static class TestGame
         return PlayerData.instance;
     }
 
-    /// <summary>Boots a player past the tutorial on bike 1 and rides into level `group` until the count-down ends.</summary>
-    public static BikeControlEx Race(int group)
+    /// <summary>Boots a player past the tutorial on bike 1, runs `setup` on it, and rides into level `group` until the count-down ends.</summary>
+    public static BikeControlEx Race(int group, Action<PlayerData> setup = null)
     {
         PlayerData data = Boot();
         data.newBie = false;
         data.Buy(VehicleManager.instance.GetVehicleInfo(1));
         data.curLevel = group;
+        setup?.Invoke(data);
         Load(Scenes.Level);
         Assert.True(Host.RunUntil(() => GameStateManager.state == GameState.Running, 10f));
         return BikeControlEx.instance;
