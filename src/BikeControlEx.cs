@@ -502,7 +502,8 @@ public class BikeControlEx : MonoBehaviour
             motorRotation = Mathf.Lerp(motorRotation, steer2, (_motorRotationDamping * Time.deltaTime));
 
             // During a hit recovery, lean toward the struck vehicle is blocked: a rear hit allows
-            // only non-negative lean, a right-side hit only non-positive.
+            // only non-negative lean, a hit with the bike on the car's right only non-negative and
+            // on its left only non-positive.
             if (_hasHitVehicle)
             {
                 if (_vehicleHitLocation == HitLocation.Back)
@@ -510,6 +511,10 @@ public class BikeControlEx : MonoBehaviour
                     motorRotation = Mathf.Max(0, motorRotation);
                 }                
                 else if (_vehicleHitLocation == HitLocation.Right)
+                {
+                    motorRotation = Mathf.Max(0, motorRotation);
+                }
+                else
                 {
                     motorRotation = Mathf.Min(0, motorRotation);
                 }

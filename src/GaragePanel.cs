@@ -113,8 +113,9 @@ public class GaragePanel : MonoBehaviour
         // A pending bike purchase wins over the newbie flow. Otherwise a newbie is shown vehicle
         // 1, and everyone else sees the bike currently in use.
         var info = VehicleManager.instance.GetVehicleInfoWithPlayerExp();
+        bool buyBike = PlayerData.instance.buyBike;
         //购买新车
-        if (info != null && PlayerData.instance.buyBike)
+        if (info != null && buyBike)
         {
             // The flag is cleared as soon as it is read, so the jump to the new bike happens only
             // once.
@@ -141,7 +142,7 @@ public class GaragePanel : MonoBehaviour
 
         // Special-pack promotions are checked only when no guide or purchase flow is active and
         // the novice IAP window is not open.
-        if (!PlayerData.instance.buyBike
+        if (!buyBike
             && !PlayerData.instance.guideToUpAttribute
             && !PlayerData.instance.newBieBuyMotor
             && !TSingleton<UIManagerT>.Singleton.GetWindowActive("NoviceIapPanel"))

@@ -85,6 +85,8 @@ public class UISettlement : MonoBehaviour {
 
     public float jinbijiacheng = 1;
 
+    private bool doubleRewardsOffered;
+
     void Start()
 	{
 		// Indexes 0 to 3 of the settlement list must hold the distance, overtake, high-speed and
@@ -478,13 +480,13 @@ public class UISettlement : MonoBehaviour {
                 // and ads are not removed.
                 if (PlayerData.instance.continuousPassLevelCount >= 3 && AdManager.instance.curAd.HasVideo(AlneNorAd.PAGE_LEVEL) && !PlayerData.instance.noAds)
                 {
+                    doubleRewardsOffered = true;
                     StartCoroutine(ShowDoubleRewards());
                 }
                 else
                 {
-                    // This payout runs before ShowCoinEffect, which fires 2 s later. The lucky or
-                    // double-coin multipliers then change only totalGold and the display, not the
-                    // amount already added here.
+                    // This payout runs before ShowCoinEffect, which fires 2 s later and pays what
+                    // the lucky or double-coin multipliers add to totalGold.
                     PlayerData.instance.gold += totalGold;
                     PlayerData.instance.diamond += missionDiamond;
                     PlayerData.instance.totalGold += totalGold;
@@ -718,8 +720,9 @@ public class UISettlement : MonoBehaviour {
     {
         yield return new WaitForSeconds(2);
 
-        // A lucky task multiplies totalGold after payout, then clears all lucky-task state. It
-        // also sets the next lucky task no sooner than 4 h from now.
+        // A lucky task multiplies totalGold, then clears all lucky-task state. It also sets the
+        // next lucky task no sooner than 4 h from now.
+        int paidGold = totalGold;
         if (PlayerData.instance.onLuckyTask)
         {
             jinbijiacheng *= PlayerData.instance.luckyMultiple;
@@ -739,6 +742,13 @@ public class UISettlement : MonoBehaviour {
             HaveDoubleCoin();
         }
 
+        // A reward already paid gets what the multipliers added. An offered double reward is
+        // paid whole by the offer window.
+        if (!doubleRewardsOffered)
+        {
+            PlayerData.instance.gold += totalGold - paidGold;
+            PlayerData.instance.totalGold += totalGold - paidGold;
+        }
     }
 
     IEnumerator ShowFirstOnLevelFailed()

@@ -75,18 +75,21 @@ public class SettlementTests
         Assert.Equal(1000 + paid, D.gold);
     }
 
-    [Theory]
-    [InlineData(false, 140, 0, 3)] // a replay behind the furthest level: prize only, progress stays
-    [InlineData(true, 480, 1, 2)]  // lucky task on the furthest: prize + luckyTask 340, diamonds kept
-    public void First_clear_prize_only_on_the_furthest_level(bool lucky, int gold, int diamonds, int curLevel)
+    [Theory] // issue 20: what the lucky ×3 or a bought double coin adds 2 s later is paid too
+    [InlineData(false, false, 140, 0, 3, 140)] // a replay behind the furthest level: prize only, progress stays
+    [InlineData(false, true, 140, 0, 3, 280)]  // the same with double coin bought
+    [InlineData(true, false, 480, 1, 2, 1440)] // lucky task on the furthest: prize + luckyTask 340, diamonds kept
+    public void First_clear_prize_only_on_the_furthest_level(bool lucky, bool doubleCoin, int gold, int diamonds, int curLevel, int paid)
     {
         UISettlement s = Ride(2);
         if (lucky) { D.onLuckyTask = true; D.luckyLevelId = 2; D.luckyMultiple = 3; }
         else { D.UnlockLevel(3); D.curLevel = 3; }
+        D.haveBuyDoubleCoin = doubleCoin;
         s.Show(true, 140, 0, 30);
         Assert.Equal((1000 + gold, diamonds, curLevel), (D.gold, D.diamond, D.curLevel));
         Host.Run(3f);
         Assert.False(D.onLuckyTask); // the lucky task clears itself
+        Assert.Equal(1000 + paid, D.gold);
     }
 
     [Fact] // issue 11
