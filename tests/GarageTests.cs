@@ -1,4 +1,4 @@
-// Issue 7: the garage ("StartGarage", GaragePanel) driven through its handlers as a player would.
+// The garage ("StartGarage", GaragePanel) driven through its handlers as a player would.
 // Figures from config: vehicles.csv (1 Rookie 200 gold, level 1, life 1, attrs 120/20/20 -> 160/35/35
 // over 5 levels; 2 Sprinter 3000 gold, level 2), vehicle_levelup.csv (bike 1 level 1: 100/80/80,
 // level 2: 200/160/160, top level 5), player_exp.csv (level 2 at 1000 exp), iap.csv (10 gold_small
@@ -97,7 +97,7 @@ public class GarageTests
         Assert.Equal(50, PlayerData.instance.gold);
     }
 
-    [Fact] // issue 13
+    [Fact]
     public void The_Entry_garage_button_opens_on_the_model_of_the_bike_in_use()
     {
         PlayerData data = TestGame.Boot();
@@ -115,7 +115,7 @@ public class GarageTests
         }
     }
 
-    [Theory] // issue 12: bike 5 through the novice pack window, bike 10 through its own pack
+    [Theory] // bike 5 through the novice pack window, bike 10 through its own pack
     [InlineData(5)]
     [InlineData(10)]
     public void A_bike_bought_in_app_shows_as_owned(int bike)

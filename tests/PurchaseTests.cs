@@ -1,4 +1,4 @@
-// Issue 8: purchases through the billing stand-in from the garage, the revive panel and the skip;
+// Purchases through the billing stand-in from the garage, the revive panel and the skip;
 // the free-gold video. Times are kept as float file-time ticks (rounded to about 15 minutes), so
 // tests move them by hours.
 using System;
@@ -100,7 +100,7 @@ public class PurchaseTests
         Assert.Equal(id, info.id);
     }
 
-    [Theory] // issue 12: iap.csv 21 novice 1.99 (5000 gold, 20 diamonds, bike 5), 26 recommend, 27 special
+    [Theory] // iap.csv 21 novice 1.99 (5000 gold, 20 diamonds, bike 5), 26 recommend, 27 special
     [InlineData("NoviceIapPanel", 21, "$ 1.99", 5000, 20)]
     [InlineData("RecommenIapPanel", 26, "$ 2.99", 20000, 50)]
     [InlineData("SpecialIapPanel", 27, "$ 1.99", 30000, 0)]

@@ -1,4 +1,4 @@
-// Issue 4: riding, hits and crashes in the level scene. Tables: bike 1 Speed 120..160, Security 20
+// Riding, hits and crashes in the level scene. Tables: bike 1 Speed 120..160, Security 20
 // (levels 5); bike 2 Speed max 175; bike 3 Speed 140..190 (6 levels); bike 7 Speed max 255. Level 2
 // is Day, 6 Night, 8 Dusk. km/h = moveSpeed * 2.5. The scene's bike collider is 2 long, cars 4.5.
 using System;

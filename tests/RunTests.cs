@@ -1,4 +1,4 @@
-// Issue 5: the level run, crash and revive, pause and leave (GAPS.md section 4).
+// The level run, crash and revive, pause and leave.
 // levels.csv: group 2 Normal 1600 m, 61 s, passTime 10, 3 stages; group 111 Endless.
 // vehicles.csv lives: bike 1 = 1, bike 4 = 2, bike 8 = 3. texts.csv: 22 "Time's up", 50 "Crashed".
 using System;

@@ -1,4 +1,4 @@
-// Issue 6: the settlement and what follows a run. Figures from config: gold_settlement 100/km,
+// The settlement and what follows a run. Figures from config: gold_settlement 100/km,
 // 10/overtake, 5/s high speed, 8/s opposite lane; levels (group: type, time, prize, prizeFirst,
 // cashFirst, luckyTask, skipCash) 2: Normal Day 140 260 1 340 5, 6: Normal Night, 11: Normal Dusk
 // 320 530 2, 112: Endless Dusk, 113: Endless Night, 114: TimeTrial Day, 115: TimeTrial Night, 116: Gold;
@@ -75,7 +75,7 @@ public class SettlementTests
         Assert.Equal(1000 + paid, D.gold);
     }
 
-    [Theory] // issue 20: what the lucky ×3 or a bought double coin adds 2 s later is paid too
+    [Theory] // what the lucky ×3 or a bought double coin adds 2 s later is paid too
     [InlineData(false, false, 140, 0, 3, 140)] // a replay behind the furthest level: prize only, progress stays
     [InlineData(false, true, 140, 0, 3, 280)]  // the same with double coin bought
     [InlineData(true, false, 480, 1, 2, 1440)] // lucky task on the furthest: prize + luckyTask 340, diamonds kept
@@ -92,7 +92,7 @@ public class SettlementTests
         Assert.Equal(1000 + paid, D.gold);
     }
 
-    [Fact] // issue 11
+    [Fact]
     public void A_ridden_mode_level_keeps_the_first_clear_prize_of_the_next_mission_level()
     {
         Ride(111);
@@ -223,7 +223,7 @@ public class SettlementTests
         if (shown) Assert.Equal(2, UI.ShowWindow("ShowBike").GetComponent<UIShowBikeWnd>().carId);
     }
 
-    [Fact] // issue 13
+    [Fact]
     public void The_new_bike_window_opens_the_garage_on_that_bike()
     {
         UISettlement s = Ride(2);

@@ -1,4 +1,4 @@
-// Issue 3: the start-up through "Entry" (Bootstrap) and the saved progress (PlayerData).
+// The start-up through "Entry" (Bootstrap) and the saved progress (PlayerData).
 // Times are kept as float file-time ticks (rounded to about 15 minutes), so tests move them by hours or days.
 using System;
 using System.IO;
