@@ -230,7 +230,7 @@ public class BikeControlEx : MonoBehaviour
     {
         get
         {
-            return this.speedKmh * ((float)analogSpeedIndicatorMaxAngle / _maxAnalogSpeedIndicatorValue);
+            return this.speedKmh * (analogSpeedIndicatorMaxAngle / _maxAnalogSpeedIndicatorValue);
         }
     }
 
@@ -238,7 +238,7 @@ public class BikeControlEx : MonoBehaviour
     {
         get
         {
-            return curRpm * ((float)analogRpmIndicatorMaxAngle / _maxAnalogRpmIndicatorValue);
+            return curRpm * (analogRpmIndicatorMaxAngle / _maxAnalogRpmIndicatorValue);
         }
     }
 

@@ -208,7 +208,7 @@ public class GaragePanel : MonoBehaviour
                 this._curVehicle = boughtVehicle;
                 for (int i = 0; i < 3; i++)
                 {
-                    attrBars[i].Show((int)boughtVehicle.attrLevel[i], _curVehicleCfg.startAttr[i], _curVehicleCfg.maxAttr[i], _curVehicleCfg.maxLevelAttr[i], i, false);
+                    attrBars[i].Show(boughtVehicle.attrLevel[i], _curVehicleCfg.startAttr[i], _curVehicleCfg.maxAttr[i], _curVehicleCfg.maxLevelAttr[i], i, false);
                 }
 
                 lockPanel.SetActive(false);
@@ -630,7 +630,7 @@ public class GaragePanel : MonoBehaviour
         // The attribute grows linearly from startAttr at level 0 to maxAttr at maxLevelAttr. For
         // example, start 10, max 30 and max level 10 at level 4 give 10 + 20*4/10 = 18. The
         // product stays an int and only the division is done in float.
-        _curVehicle.attr[attrIndex] = _curVehicleCfg.startAttr[attrIndex] + (_curVehicleCfg.maxAttr[attrIndex] - _curVehicleCfg.startAttr[attrIndex]) * (int)_curVehicle.attrLevel[attrIndex] / (float)_curVehicleCfg.maxLevelAttr[attrIndex];
+        _curVehicle.attr[attrIndex] = _curVehicleCfg.startAttr[attrIndex] + (_curVehicleCfg.maxAttr[attrIndex] - _curVehicleCfg.startAttr[attrIndex]) * (int)_curVehicle.attrLevel[attrIndex] / _curVehicleCfg.maxLevelAttr[attrIndex];
 
         PlayerData.instance.Save();
 
@@ -638,7 +638,7 @@ public class GaragePanel : MonoBehaviour
         // set to true.
         VehicleInfo boughtVehicle = PlayerData.instance.GetBoughtVehicle(_curId);
 
-        attrBars[attrIndex].Show((int)boughtVehicle.attrLevel[attrIndex], _curVehicleCfg.startAttr[attrIndex], _curVehicleCfg.maxAttr[attrIndex], _curVehicleCfg.maxLevelAttr[attrIndex], attrIndex, true);
+        attrBars[attrIndex].Show(boughtVehicle.attrLevel[attrIndex], _curVehicleCfg.startAttr[attrIndex], _curVehicleCfg.maxAttr[attrIndex], _curVehicleCfg.maxLevelAttr[attrIndex], attrIndex, true);
 
         Refresh(_curId);
     }

@@ -138,7 +138,7 @@ public class HUD : WWindow
     [SerializeField]
     public RectTransform nativeAdPoint;
 
-    public Color textRedColor = new Color(1f, 0.176f, (float)0.176);
+    public Color textRedColor = new Color(1f, 0.176f, 0.176f);
     public Color textOrangeColor = new Color(1f, 0.702f, 0f);
     private Vector3 textScaleVec = new Vector3(1.2f, 1.2f, 1);
     private int _fadeoutTime = 10;
@@ -362,7 +362,7 @@ public class HUD : WWindow
     private Vector3 Percent3Position(float percent)
     {
         //fake value
-        Vector3 curPos = (Vector3)cursor.anchoredPosition;
+        Vector3 curPos = cursor.anchoredPosition;
         // Flag positions use a fixed range from -349 to +349, not endFlag, so they only line up
         // with the cursor when endFlag sits at x = 349.
         return new Vector3(-349 + (percent * (698)), curPos.y, 0);

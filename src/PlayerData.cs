@@ -588,7 +588,7 @@ public class PlayerData
 		set
 		{
 			_luckyLevelId = value;
-			PlayerPrefs.SetInt(LUCKY_LEVELID_KEY, (int)_luckyLevelId);
+			PlayerPrefs.SetInt(LUCKY_LEVELID_KEY, _luckyLevelId);
 		}
 	}
 
@@ -603,7 +603,7 @@ public class PlayerData
 		set
 		{
 			_luckyMultiple = value;
-			PlayerPrefs.SetInt(LUCKY_MULTIPLE_KEY, (int)_luckyMultiple);
+			PlayerPrefs.SetInt(LUCKY_MULTIPLE_KEY, _luckyMultiple);
 		}
 	}
 
@@ -617,7 +617,7 @@ public class PlayerData
 		set
 		{
 			_addMotorLife = value;
-			PlayerPrefs.SetInt(ADD_MOTOR_LIFE_KEY, (int)_addMotorLife);
+			PlayerPrefs.SetInt(ADD_MOTOR_LIFE_KEY, _addMotorLife);
 		}
 	}
 
@@ -626,7 +626,7 @@ public class PlayerData
 		get
 		{
 			_unlockMotorKey = PlayerPrefs.HasKey(UNLOCK_MOTOR_KEY_KEY) ? PlayerPrefs.GetInt(UNLOCK_MOTOR_KEY_KEY) : 0;
-			return (int)_unlockMotorKey;
+			return _unlockMotorKey;
 		}
 		set
 		{
@@ -641,7 +641,7 @@ public class PlayerData
 		{
 			// A missing key defaults to 10 here, not 0.
 			_totalGold = PlayerPrefs.HasKey(TOTAL_GOLD_KEY) ? PlayerPrefs.GetInt(TOTAL_GOLD_KEY) : 10;
-			return (int)_totalGold;
+			return _totalGold;
 		}
 		set
 		{
@@ -655,7 +655,7 @@ public class PlayerData
 		get
 		{
 			_totalDiamond = PlayerPrefs.HasKey(TOTAL_DIAMOND_KEY) ? PlayerPrefs.GetInt(TOTAL_DIAMOND_KEY) : 0;
-			return (int)_totalDiamond;
+			return _totalDiamond;
 		}
 		set
 		{
@@ -669,7 +669,7 @@ public class PlayerData
 		get
 		{
 			_totalGamePlayed = PlayerPrefs.HasKey(TOTAL_GAME_PLAYED_KEY) ? PlayerPrefs.GetInt(TOTAL_GAME_PLAYED_KEY) : 0;
-			return (int)_totalGamePlayed;
+			return _totalGamePlayed;
 		}
 		set
 		{
@@ -683,7 +683,7 @@ public class PlayerData
 		get
 		{
 			_totalCancelPayKey = PlayerPrefs.HasKey(TOTAL_CANCEL_PAY_KEY) ? PlayerPrefs.GetInt(TOTAL_CANCEL_PAY_KEY) : 0;
-			return (int)_totalCancelPayKey;
+			return _totalCancelPayKey;
 		}
 		set
 		{
@@ -697,12 +697,12 @@ public class PlayerData
 		get
 		{
 			_totalOpenPayKey = PlayerPrefs.HasKey(TOTAL_OPEN_PAY_KEY) ? PlayerPrefs.GetInt(TOTAL_OPEN_PAY_KEY) : 0;
-			return (int)_totalOpenPayKey;
+			return _totalOpenPayKey;
 		}
 		set
 		{
 			_totalOpenPayKey = value;
-			PlayerPrefs.SetInt(TOTAL_OPEN_PAY_KEY,(int)_totalOpenPayKey);
+			PlayerPrefs.SetInt(TOTAL_OPEN_PAY_KEY,_totalOpenPayKey);
 		}
 	}
 
@@ -775,7 +775,7 @@ public class PlayerData
 		get
 		{
 			_totalDistance = PlayerPrefs.HasKey(TOTAL_DISTANCE_KEY) ? PlayerPrefs.GetFloat(TOTAL_DISTANCE_KEY) : 0;
-			return (float)_totalDistance;
+			return _totalDistance;
 		}
 		set
 		{
@@ -789,7 +789,7 @@ public class PlayerData
 		get
 		{
 			_totalTime = PlayerPrefs.HasKey(TOTAL_TIME_KEY) ? PlayerPrefs.GetInt(TOTAL_TIME_KEY) : 0;
-			return (int)_totalTime;
+			return _totalTime;
 		}
 		set
 		{
@@ -803,7 +803,7 @@ public class PlayerData
 		get
 		{
 			_maxSpeed = PlayerPrefs.HasKey(MAX_SPEED_KEY) ? PlayerPrefs.GetInt(MAX_SPEED_KEY) : 0;
-			return (int)_maxSpeed;
+			return _maxSpeed;
 		}
 		set
 		{
@@ -817,7 +817,7 @@ public class PlayerData
 		get
 		{
 			_totalOvertake = PlayerPrefs.HasKey(TOTAL_OVERTAKE_KEY) ? PlayerPrefs.GetInt(TOTAL_OVERTAKE_KEY) : 0;
-			return (int)_totalOvertake;
+			return _totalOvertake;
 		}
 		set
 		{
@@ -831,12 +831,12 @@ public class PlayerData
 		get
 		{
 			_totalCrash = PlayerPrefs.HasKey(TOTAL_CRASH_KEY) ? PlayerPrefs.GetInt(TOTAL_CRASH_KEY) : 0;
-			return (int)_totalCrash;
+			return _totalCrash;
 		}
 		set
 		{
 			_totalCrash = value;
-			PlayerPrefs.SetInt(TOTAL_CRASH_KEY, (int)_totalCrash);
+			PlayerPrefs.SetInt(TOTAL_CRASH_KEY, _totalCrash);
 		}
 	}
 
@@ -934,7 +934,7 @@ public class PlayerData
 		get
 		{
 			_timetrialBestDistance = PlayerPrefs.HasKey(TIMETRIAL_BEST_DISTANCE_KEY) ? PlayerPrefs.GetFloat(TIMETRIAL_BEST_DISTANCE_KEY) : 0;
-			return (float)_timetrialBestDistance;
+			return _timetrialBestDistance;
 		}
 		set
 		{

@@ -52,7 +52,7 @@ public class VehicleInfo
     {
         for (int i = 0; i < 3; i++)
         {
-            attr[i] = cfg.startAttr[i] + (cfg.maxAttr[i] - cfg.startAttr[i]) * (int)attrLevel[i] / (float)cfg.maxLevelAttr[i];
+            attr[i] = cfg.startAttr[i] + (cfg.maxAttr[i] - cfg.startAttr[i]) * (int)attrLevel[i] / cfg.maxLevelAttr[i];
         }
     }
 
