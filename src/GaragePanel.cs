@@ -727,8 +727,8 @@ public class GaragePanel : MonoBehaviour
     {
         garagePanelType = (GaragePanelType)(type);
         SetHighLight(type);
-        // Type 0 is the attribute tab. The level-up panel appears only for owned bikes.
-        if ((int)garagePanelType == 0)
+        // The level-up panel of the attribute tab appears only for owned bikes.
+        if (garagePanelType == GaragePanelType.Attribute)
         {
             var vehicle = PlayerData.instance.GetBoughtVehicle(_curId);
             bikePanel.SetActive(false);

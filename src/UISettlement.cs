@@ -756,7 +756,7 @@ public class UISettlement : MonoBehaviour {
         yield return new WaitForSeconds(3);
         PlayerData.instance.firstOnLevelFailed = true;
         ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("NoviceIapPanel");
-        IapManager.instance.GAPackage(21, "Open", "System");
+        IapManager.instance.GAPackage((int)IapType.NovicePack, "Open", "System");
 
     }
 
