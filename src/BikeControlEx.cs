@@ -524,8 +524,7 @@ public class BikeControlEx : MonoBehaviour
 
             // Forward travel is moveSpeed units per second along world Z. Sideways travel comes
             // from lean.
-            var newPosition = new Vector3(strafe,  0, moveSpeed * Time.deltaTime);
-            _trans.position += newPosition;
+            _trans.position += new Vector3(strafe,  0, moveSpeed * Time.deltaTime);
             this.lastLocalPos = _trans.localPosition;
 
 
@@ -917,23 +916,22 @@ public class BikeControlEx : MonoBehaviour
         if (curGear == 1)
         {
             // First gear integrates torque over inertia, like a free-spinning engine.
-            float engineRPM1 = RdsToRpm(mEngineProducedTorque / EngineInertia * Time.deltaTime) + prevRpm;
-            mRpmForInternalUsage = engineRPM1;
+            mRpmForInternalUsage = RdsToRpm(mEngineProducedTorque / EngineInertia * Time.deltaTime) + prevRpm;
         }
         else
         {
-            float engineRPM2 = GetWheelRPM() * GearRatio[curGear] * FinalGearRatio * 0.5f;
+            float targetRpm = GetWheelRPM() * GearRatio[curGear] * FinalGearRatio * 0.5f;
             // Big jumps or clutch events ease revs toward the target at 10/s until they are within
             // 50 RPM.
-            if (Mathf.Abs(engineRPM2 - mRpmForInternalUsage) < 1000.0f && !mClutchRpmSmooth && !mClutchEffect)
+            if (Mathf.Abs(targetRpm - mRpmForInternalUsage) < 1000.0f && !mClutchRpmSmooth && !mClutchEffect)
             {
-                mRpmForInternalUsage = engineRPM2;
+                mRpmForInternalUsage = targetRpm;
             }
             else
             {
-                mRpmForInternalUsage = Mathf.Lerp(mRpmForInternalUsage, engineRPM2, Time.deltaTime * 10.0f);
+                mRpmForInternalUsage = Mathf.Lerp(mRpmForInternalUsage, targetRpm, Time.deltaTime * 10.0f);
                 this.mClutchRpmSmooth = true;
-                if (Mathf.Abs(engineRPM2 - mRpmForInternalUsage) < 50.0f)
+                if (Mathf.Abs(targetRpm - mRpmForInternalUsage) < 50.0f)
                 {
                     this.mClutchRpmSmooth = false;
                     if (this.mClutchEffect)

@@ -341,7 +341,6 @@ public class GaragePanel : MonoBehaviour
     {
         Debug.Log("GaragePanel,BuyGold");
         IapInfo iapInfo = IapManager.instance.GetIapInfoWithNeedGold(needGold);
-        UIManagerT uiManager = TSingleton<UIManagerT>.Singleton;
         IapManager.instance.InPurchasing(iapInfo);
     }
 
@@ -363,8 +362,7 @@ public class GaragePanel : MonoBehaviour
             if (PlayerData.instance.noviceIap)
             {
                 Debug.Log("GaragePanel,OnBuy2");
-                UIManagerT uiManager = TSingleton<UIManagerT>.Singleton;
-                uiManager.ShowWindow("NoviceIapPanel");
+                TSingleton<UIManagerT>.Singleton.ShowWindow("NoviceIapPanel");
             }
             else
             {
@@ -442,7 +440,6 @@ public class GaragePanel : MonoBehaviour
                     {
                         Debug.Log("GaragePanel,OnBuy9");
                         IapInfo goldInfo = IapManager.instance.GetIapInfoWithNeedGold(needGold);
-                        UIManagerT uiManager = TSingleton<UIManagerT>.Singleton;
                         IapManager.instance.InPurchasing(goldInfo);
                     }
                 }
@@ -517,9 +514,7 @@ public class GaragePanel : MonoBehaviour
         }
         if (vehicleCfg != null)
         {
-            GameObject motor = VehicleManager.instance.LoadPreviewModel(vehicleCfg, motorRotation);
-
-            _curMotor = motor;
+            _curMotor = VehicleManager.instance.LoadPreviewModel(vehicleCfg, motorRotation);
         }
 
     }
@@ -542,9 +537,7 @@ public class GaragePanel : MonoBehaviour
         // The level after the current one is looked up. A null result means there is no next
         // level, and OnLevelUp returns early on it. This uses _curVehicle, which Refresh sets only
         // for bought bikes.
-        VehicleLevelUpInfo levelUpInfo = VehicleManager.instance.GetLevelUpInfo(_curVehicleCfg.id, level + 1);
-
-        return levelUpInfo;
+        return VehicleManager.instance.GetLevelUpInfo(_curVehicleCfg.id, level + 1);
     }
 
     [ComBind]

@@ -349,23 +349,21 @@ public class HUD : WWindow
     {
         if (percent > 0)
         {
-            Vector2 curPos2 = cursor.anchoredPosition;
             float endPosX = endFlag.anchoredPosition.x;
 
             // The cursor moves across a bar that is centred on zero, from -endPosX to +endPosX.
             // For example, with endPosX 349 and percent 0.5 it sits at 0. A percent of 0 or less
             // leaves the cursor where it is.
-            cursor.anchoredPosition = new Vector2(-endPosX + percent * (endPosX * 2), curPos2.y);
+            cursor.anchoredPosition = new Vector2(-endPosX + percent * (endPosX * 2), cursor.anchoredPosition.y);
         }
     }
 
     private Vector3 Percent3Position(float percent)
     {
         //fake value
-        Vector3 curPos = cursor.anchoredPosition;
         // Flag positions use a fixed range from -349 to +349, not endFlag, so they only line up
         // with the cursor when endFlag sits at x = 349.
-        return new Vector3(-349 + (percent * (698)), curPos.y, 0);
+        return new Vector3(-349 + (percent * (698)), cursor.anchoredPosition.y, 0);
     }
 
     public void InitProgress(bool visible, List<float> stages = null)
@@ -623,8 +621,7 @@ public class HUD : WWindow
     [ComBind]
     public void OnPause()
     {
-        int str2 = 2;
-        new AndroidJavaObject("com.garrara.caichedazz.vivo.MyUtils").CallStatic("adkaiguankongzhi", new object[] { str2 });
+        new AndroidJavaObject("com.garrara.caichedazz.vivo.MyUtils").CallStatic("adkaiguankongzhi", new object[] { 2 });
         // The Finished state marks the game as paused here, so a second pause request while
         // already paused does nothing.
         if (GameStateManager.state != GameState.Finished)
@@ -754,8 +751,7 @@ public class HUD : WWindow
     public void GameOver(bool crash = false)
     {
         Debug.Log("GameOverGameOverGameOverGameOver");
-        int str2 = 7;
-        new AndroidJavaObject("com.garrara.caichedazz.vivo.MyUtils").CallStatic("adkaiguankongzhi", new object[] { str2 });
+        new AndroidJavaObject("com.garrara.caichedazz.vivo.MyUtils").CallStatic("adkaiguankongzhi", new object[] { 7 });
         // In non-Endless levels a crash leads to an automatic revive with a 3 second penalty
         // instead of the revive panel. The code after this only runs for non-crash endings or in
         // Endless.
@@ -855,8 +851,7 @@ public class HUD : WWindow
     [ComBind]
     public void OnPlayVideo()
     {
-        int str2 = 1;
-        new AndroidJavaObject("com.garrara.caichedazz.vivo.MyUtils").CallStatic("adkaiguankongzhi", new object[] { str2 });
+        new AndroidJavaObject("com.garrara.caichedazz.vivo.MyUtils").CallStatic("adkaiguankongzhi", new object[] { 1 });
         Debug.Log("OnPlayVideoHUD,123456");
         // Once the revive window has expired and settlement is under way, revive buttons are
         // ignored.

@@ -330,8 +330,7 @@ public class UISettlement : MonoBehaviour {
 
                                 if (LevelManager.instance.curLevel.group >= 10 && !PlayerData.instance.onLuckyTask)
                                 {
-                                    VehicleCfgInfo tempInfo = VehicleManager.instance.GetFreeVehicleInfo();
-                                    if (tempInfo != null && PlayerData.instance.totalLevelFailedCount >= 2 && AdManager.instance.curAd.HasVideo(AlneNorAd.PAGE_MAIN))
+                                    if (VehicleManager.instance.GetFreeVehicleInfo() != null && PlayerData.instance.totalLevelFailedCount >= 2 && AdManager.instance.curAd.HasVideo(AlneNorAd.PAGE_MAIN))
                                     {
                                         int random = UnityEngine.Random.Range(0, 100);
                                         // Free-bike trial chance by fail count: 15% on the 2nd
@@ -559,9 +558,7 @@ public class UISettlement : MonoBehaviour {
     {
         Debug.Log("SkipLevel,UISettlement");
 
-        int kaiguanNum = 5;
-        AndroidJavaObject jo = new AndroidJavaObject("com.garrara.caichedazz.vivo.MyUtils");
-        jo.CallStatic("adkaiguankongzhi", kaiguanNum);
+        new AndroidJavaObject("com.garrara.caichedazz.vivo.MyUtils").CallStatic("adkaiguankongzhi", 5);
 
         // With enough diamonds, the skip is paid, the next group is unlocked and the player moves
         // on. Otherwise skipBuyingDiamond is set, and a diamond pack big enough for skipCash is
@@ -578,8 +575,7 @@ public class UISettlement : MonoBehaviour {
         else
         {           
             PlayerData.instance.skipBuyingDiamond = true;
-            IapInfo _iapInfo = IapManager.instance.GetIapInfoWithNeedDiamond(LevelManager.instance.curLevel.skipCash);            
-            IapManager.instance.InPurchasing(_iapInfo);
+            IapManager.instance.InPurchasing(IapManager.instance.GetIapInfoWithNeedDiamond(LevelManager.instance.curLevel.skipCash));
         }
     }
 
@@ -635,8 +631,9 @@ public class UISettlement : MonoBehaviour {
         // Shows the bike linked to the new exp level, but only if the player does not own it yet.
         if (info != null && PlayerData.instance.GetBoughtVehicle(info.id) == null )
         {
-            ClientCore.WPanelInterface _uiLogin = ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("ShowBike");            
-            _uiLogin.GetGameObject().GetComponent<UIShowBikeWnd>().ShowCar(info.id,true);
+            ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("ShowBike")
+                .GetGameObject()
+                .GetComponent<UIShowBikeWnd>().ShowCar(info.id,true);
         }
     }
 
@@ -709,9 +706,8 @@ public class UISettlement : MonoBehaviour {
         yield return new WaitForSeconds(0);
         overAnimation = contentPanel.GetComponent<Animation>();      
         string[] panelAnimation = { "UISettlementWin", "UISettlementDefault" };
-        string temp = win ? panelAnimation[0] : panelAnimation[1];
 
-        overAnimation.Play(temp);
+        overAnimation.Play(win ? panelAnimation[0] : panelAnimation[1]);
         reddot.SetActive(VehicleManager.instance.canLevelUpCurVehicle);
         bottomButtons.MoveIn();
     }
@@ -777,8 +773,9 @@ public class UISettlement : MonoBehaviour {
     {
         yield return new WaitForSeconds(3);
         VehicleCfgInfo info = VehicleManager.instance.GetFreeVehicleInfo();
-        ClientCore.WPanelInterface _uiLogin = ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("TryBikeFreeWindowPanel");        
-        _uiLogin.GetGameObject().GetComponent<UITryBikeFreeWnd>().ShowCar(Language.instance.GetText(70), Language.instance.GetText(98), Language.instance.GetText(95), info.id,TryFreeBkeState.Show);
+        ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("TryBikeFreeWindowPanel")
+            .GetGameObject()
+            .GetComponent<UITryBikeFreeWnd>().ShowCar(Language.instance.GetText(70), Language.instance.GetText(98), Language.instance.GetText(95), info.id,TryFreeBkeState.Show);
     }
 
     IEnumerator ShowRecommenIapPanel()
@@ -820,8 +817,9 @@ public class UISettlement : MonoBehaviour {
     {
         yield return new WaitForSeconds(3);
         VehicleCfgInfo info = VehicleManager.instance.GetFreeVehicleInfo();
-        ClientCore.WPanelInterface _uiLogin = ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("TryBikeFreeWindowPanel");
-        _uiLogin.GetGameObject().GetComponent<UITryBikeFreeWnd>().ShowCar(Language.instance.GetText(96), Language.instance.GetText(99), Language.instance.GetText(101),info.id,TryFreeBkeState.Buy);
+        ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("TryBikeFreeWindowPanel")
+            .GetGameObject()
+            .GetComponent<UITryBikeFreeWnd>().ShowCar(Language.instance.GetText(96), Language.instance.GetText(99), Language.instance.GetText(101),info.id,TryFreeBkeState.Buy);
     }
 
     IEnumerator ShowRate()
@@ -833,8 +831,9 @@ public class UISettlement : MonoBehaviour {
     IEnumerator ShowDoubleRewards()
     {
         yield return new WaitForSeconds(3);
-        ClientCore.WPanelInterface _uiLogin = ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("DoubleAwardWindowPanel");
-        _uiLogin.GetGameObject().GetComponent<UICommonWnd>().ShowDoubleRewards(() =>
+        ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("DoubleAwardWindowPanel")
+            .GetGameObject()
+            .GetComponent<UICommonWnd>().ShowDoubleRewards(() =>
         {
             Umeng.Analytics.Event("PlayVideo", "ADDMONEY");
             AdManager.instance.PlayVideo(AdManager.ADDMONEY_TYPE, (int adValue) =>
