@@ -17,7 +17,7 @@ public static class Program
         Host.Step();
         PlayerData data = PlayerData.instance;
         Say("boot", "globals " + (LevelManager.instance != null) + ", gold " + data.gold + ", diamonds " + data.diamond
-            + ", streak " + data.continueStartDay + ", new player " + data.newBie + ", novice pack flagged " + data.showNovicePacke);
+            + ", streak " + data.continueStartDay + ", new player " + data.newBie + ", novice pack flagged " + data.showNovicePackage);
 
         Entry().OnGarage();
         Host.Run(0.5f);

@@ -27,10 +27,10 @@ public class Bootstrap : WWindow
             // recommended.
             if (PlayerData.instance.noviceIap)
             {
-                PlayerData.instance.showNovicePacke = true;
+                PlayerData.instance.showNovicePackage = true;
             }
-            else if (PlayerData.instance.haveSpecailPackage)
-                 PlayerData.instance.showSpecailPackage = true;
+            else if (PlayerData.instance.haveSpecialPackage)
+                 PlayerData.instance.showSpecialPackage = true;
             else if (PlayerData.instance.goldPackageIap)
                  PlayerData.instance.showgoldPackage = true;
             else 

@@ -320,16 +320,16 @@ public class GaragePanel : MonoBehaviour
             //是否弹起过特工礼包
             if (PlayerData.instance.firstShowSpecialIapKey)
             {
-                PlayerData.instance.haveSpecailPackage = true;
+                PlayerData.instance.haveSpecialPackage = true;
                 PlayerData.instance.showSpecialIapIcon = true;
                 // Overwritten on the next line, so only the value 1 remains.
                 PlayerData.instance.totalCancelPayKey = 3;
                 PlayerData.instance.totalCancelPayKey = 1;
-                PlayerData.instance.specailPackageTime = DateTime.Now.AddDays(1);
+                PlayerData.instance.specialPackageTime = DateTime.Now.AddDays(1);
                 TSingleton<UIManagerT>.Singleton.ShowWindow("SpecialIapPanel", new UnityEngine.Object[] { });
             }
-            else  if (PlayerData.instance.haveSpecailPackage
-                && PlayerData.instance.showSpecailPackage)
+            else  if (PlayerData.instance.haveSpecialPackage
+                && PlayerData.instance.showSpecialPackage)
             {
                 TSingleton<UIManagerT>.Singleton.ShowWindow("SpecialIapPanel", new UnityEngine.Object[] { });
             }
@@ -358,7 +358,7 @@ public class GaragePanel : MonoBehaviour
         if (this._curId == carfive )
         {
             Debug.Log("GaragePanel,OnBuy1");
-            PlayerData.instance.garageBuyNovicePacage = true;
+            PlayerData.instance.garageBuyNovicePackage = true;
             if (PlayerData.instance.noviceIap)
             {
                 Debug.Log("GaragePanel,OnBuy2");
@@ -372,7 +372,7 @@ public class GaragePanel : MonoBehaviour
         else if(this._curId == carten)
         {
             Debug.Log("GaragePanel,OnBuy3");
-            PlayerData.instance.garageBuyNovicePacage = true;
+            PlayerData.instance.garageBuyNovicePackage = true;
             IapManager.instance.InPurchasing(carIapInfo);
         }
         else
@@ -671,7 +671,7 @@ public class GaragePanel : MonoBehaviour
                      AdManager.instance.PlayVideo(AdManager.ADDMONEY_TYPE, (int code) =>
                      {
                          // Paid by PlayerData's free-coin rules: the fifth claim starts a day's wait.
-                         if (PlayerData.instance.CanGetFReeCoin())
+                         if (PlayerData.instance.CanGetFreeCoin())
                          {
                              PlayerData.instance.gold += FREE_COIN_GOLD;
                              PlayerData.instance.totalFreeCoin++;

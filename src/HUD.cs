@@ -820,7 +820,7 @@ public class HUD : WWindow
         effect.gameObject.SetActive(false);
         // The gem cost grows with each gem revive: 1, 3, 5, and so on (2n + 1). It matches the
         // amount BuyDiamond checks and deducts.
-        txtDiamond.text = 2 * PlayerData.instance.diamodReviveCount + 1 + "";
+        txtDiamond.text = 2 * PlayerData.instance.diamondReviveCount + 1 + "";
         playVideoBtn.SetActive(AdManager.instance.curAd.HasVideo(AlneNorAd.PAGE_MAIN) && !PlayerData.instance.noAds);
         gameOverPanel.gameObject.SetActive(true);
         _curmoveSpeed = BikeControlEx.instance.GetCurMoveSpeed(txtSpeed.text);
@@ -829,19 +829,19 @@ public class HUD : WWindow
         if (PlayerData.instance.newBie || PlayerData.instance.newBieBuyMotor)
         {
             // The lives shown subtract only gem revives, unlike the reviveCount check in GameOver.
-            life = VehicleManager.instance.GetNewBieVehicleInfo().life + PlayerData.instance.addMotorLife - PlayerData.instance.diamodReviveCount;
+            life = VehicleManager.instance.GetNewBieVehicleInfo().life + PlayerData.instance.addMotorLife - PlayerData.instance.diamondReviveCount;
         }
         else if (PlayerData.instance.UseFreeBike)
         {
-            life = VehicleManager.instance.GetFreeVehicleInfo().life + PlayerData.instance.addMotorLife - PlayerData.instance.diamodReviveCount;
+            life = VehicleManager.instance.GetFreeVehicleInfo().life + PlayerData.instance.addMotorLife - PlayerData.instance.diamondReviveCount;
         }
         else if (PlayerData.instance.onLuckyTask)
         {
-            life = VehicleManager.instance.GetVehicleInfo(PlayerData.instance.luckyMotorId).life + PlayerData.instance.addMotorLife - PlayerData.instance.diamodReviveCount;
+            life = VehicleManager.instance.GetVehicleInfo(PlayerData.instance.luckyMotorId).life + PlayerData.instance.addMotorLife - PlayerData.instance.diamondReviveCount;
         }
         else
         {
-            life = BikeControlEx.instance._curVehicleCfg.life + PlayerData.instance.addMotorLife - PlayerData.instance.diamodReviveCount;
+            life = BikeControlEx.instance._curVehicleCfg.life + PlayerData.instance.addMotorLife - PlayerData.instance.diamondReviveCount;
         }
         txtGameOverLife.text = life + "";
         _reviveStartTick = Time.time;
@@ -891,17 +891,17 @@ public class HUD : WWindow
         Debug.Log("BuyDiamond HUD");
         // If gems are short, the missing amount is bought instead. For example, the third gem
         // revive costs 5, so with 2 gems held the purchase asks for 3.
-        if (PlayerData.instance.diamond >= 2 * PlayerData.instance.diamodReviveCount + 1)
+        if (PlayerData.instance.diamond >= 2 * PlayerData.instance.diamondReviveCount + 1)
         {
             //关闭购买钻石弹窗
             PlayerData.instance.hudIsBuyingDiamond = false;
 
-            PlayerData.instance.diamond -= (2 * PlayerData.instance.diamodReviveCount + 1);
+            PlayerData.instance.diamond -= (2 * PlayerData.instance.diamondReviveCount + 1);
 
             PlayerData.instance.totalContinues++;
             PlayerData.instance.reviveCount++;
             // This increment raises the price of the next gem revive by 2.
-            PlayerData.instance.diamodReviveCount++;
+            PlayerData.instance.diamondReviveCount++;
             _reviveTime = 0;
             StopCoroutine(InnerGameOver(BikeControlEx.instance.crash));
             gameOverPanel.GetComponent<AnimationTools>().Trigger("Hide");
@@ -911,7 +911,7 @@ public class HUD : WWindow
         {
             //打开购买钻石弹窗
             PlayerData.instance.hudIsBuyingDiamond = true;
-            int iapCount = 2 * PlayerData.instance.diamodReviveCount + 1 - PlayerData.instance.diamond;
+            int iapCount = 2 * PlayerData.instance.diamondReviveCount + 1 - PlayerData.instance.diamond;
             IapInfo iapInfo = IapManager.instance.GetIapInfoWithNeedDiamond(iapCount);
             IapManager.instance.InPurchasing(iapInfo);
         }

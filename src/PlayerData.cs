@@ -11,7 +11,7 @@ public class PlayerData
 	private static PlayerData _instance;
 	public static string FIRST_START_TIME_KEY = "firstStartTime";
 	public static string LAST_START_TIME_KEY = "lastStartTime";
-	public static string SPECAIL_PACKAGE_TIME_KEY = "SpecailPackageTimeKey";
+	public static string SPECIAL_PACKAGE_TIME_KEY = "SpecailPackageTimeKey";
 	public static string LUCKY_TASK_TIME_KEY = "LuckyTaskTimeKey";
 	public static string FREE_COIN_TIME_KEY = "FreeCoinTimeKey";
 	public static string FREE_COIN_INTERVAL_TIME_KEY = "FreeCoinIntervalTimeKey";
@@ -21,8 +21,8 @@ public class PlayerData
 	int _curUseVehicle;
 	public static string USE_VEHICLE_KEY = "UseVehicle";
 	public static string USE_GLOVE_KEY = "UseGlove";
-	public static string LAST_SPECAIL_LEVEL = "LastSpecailLevel";
-	public static string LAST_MUILTPLAYER_LEVEL = "LastMuiltPlayerLevel";
+	public static string LAST_SPECIAL_LEVEL = "LastSpecailLevel";
+	public static string LAST_MULTIPLAYER_LEVEL = "LastMuiltPlayerLevel";
 	public static string GOLD_KEY = "GoldKey";
 	ObscuredInt _gold;
 	public System.Action<int> onChangeGold;
@@ -31,7 +31,7 @@ public class PlayerData
 	public System.Action<int> onChangeDiamond;
 	public static string LAST_LEVEL_TYPE_KEY = "LastLevelTypeKey";
 	ObscuredInt _lastLevelType;
-	public static string SAVE_BUILD_COLD_KEY = "SaveBuildCodeKey";
+	public static string SAVE_BUILD_CODE_KEY = "SaveBuildCodeKey";
 	ObscuredInt _saveBuildCode;
 	public static string LUCKY_MOTORID_KEY = "LuckyMotorIdKey";
 	ObscuredInt _luckyMotorId;
@@ -53,12 +53,12 @@ public class PlayerData
 	ObscuredInt _totalCancelPayKey;
 	public static string TOTAL_OPEN_PAY_KEY = "TotalOpenPayKey";
 	ObscuredInt _totalOpenPayKey;
-	public static string HAVA_SPECAIL_PACKAGE_KEY = "HaveSpecailPackageKey";
-	bool _haveSpecailPackage = false;
+	public static string HAVE_SPECIAL_PACKAGE_KEY = "HaveSpecailPackageKey";
+	bool _haveSpecialPackage = false;
 	public static string FIRST_LUCKY_TASK_KEY = "FirstLuckyTaskKey";
 	bool _firstLuckyTask = true;
-	public static string SHOW_SPECAIL_PACKAGE_KEY = "ShowSpecailPackageKey";
-	bool _showSpecailPackage = false;
+	public static string SHOW_SPECIAL_PACKAGE_KEY = "ShowSpecailPackageKey";
+	bool _showSpecialPackage = false;
 	public static string SHOW_RECOMMEND_PACKAGE_KEY = "ShowRecommendPackageKey";
 	bool _showRecommendPackage = false;
 	public static string TOTAL_CONSUME_KEY = "TotalConsumeKey";
@@ -125,7 +125,7 @@ public class PlayerData
 	bool _guideOverTake;
 	public static string CONTINUOUS_PASS_LEVEL_KEY = "ContinuousPassLevelKey";
 	public static string CAN_RATE_KEY = "CanRateKey";
-	bool _canRage = true;
+	bool _canRate = true;
 	public static string COMBO_WIN_COUNT_KEY = "ComboWinCount"; 
 	public static string FIRST_INTERSTITIAL_KEY = "FirstInterstitial";
 	public static string TRACK_LEVEL_FIRST_KEY = "TRACK_LEVEL_KEY";
@@ -134,12 +134,12 @@ public class PlayerData
 	public static string REVIVE_COUNT_KEY = "ReviveCount";
 
 
-	List<int> _unlockSpecilMark = new List<int>();
+	List<int> _unlockSpecialMark = new List<int>();
 	List<int> _unlockLevel = new List<int>();
 	List<GloveCfgInfo> _boughtGloves = new List<GloveCfgInfo>();
 	List<VehicleInfo> _boughtVehicles = new List<VehicleInfo>();
 	public int curUnlockLevelGroup = 1;
-	public int curUnlockSpecilMark = 11;
+	public int curUnlockSpecialMark = 11;
 
 	public PlayerData()
 	{
@@ -258,11 +258,11 @@ public class PlayerData
 			// The first call does the one-time setup of the timers and is ignored after that. The
 			// special-package time is set 24, 36, 48 or 60 hours ahead: (0..3 + 2) * 12. The
 			// free-coin times are set 25 and 1 hours back, beyond the float's rounding of the stored
-			// ticks, so CanGetFReeCoin's checks pass straight away.
+			// ticks, so CanGetFreeCoin's checks pass straight away.
 			if (!PlayerPrefs.HasKey(FIRST_START_TIME_KEY))
 			{
 				int hour = (UnityEngine.Random.Range(0, 4)+2) * 12;
-				instance.specailPackageTime = DateTime.Now.AddHours(hour);
+				instance.specialPackageTime = DateTime.Now.AddHours(hour);
 				instance.goldPackageTime = DateTime.Now;
 				instance.freeCoinTime = DateTime.Now.AddHours(-25.0D);
 				instance.freeCoinIntervalTime = DateTime.Now.AddHours(-1.0D);
@@ -288,28 +288,28 @@ public class PlayerData
 		{
 			// The date is stored only when at least one whole day has passed since the stored one.
 			// Smaller or backward changes are dropped.
-			int dD = (value - lastPlayDay).Days;
-			if (dD > 0)
+			int days = (value - lastPlayDay).Days;
+			if (days > 0)
 			{
 				PlayerPrefs.SetFloat(LAST_START_TIME_KEY, value.ToFileTimeUtc());
 			}
 		}
 	}
 
-	public DateTime specailPackageTime
+	public DateTime specialPackageTime
 	{
 		get
 		{
-			if (PlayerPrefs.HasKey(SPECAIL_PACKAGE_TIME_KEY))
+			if (PlayerPrefs.HasKey(SPECIAL_PACKAGE_TIME_KEY))
 			{
-				float value = PlayerPrefs.GetFloat(SPECAIL_PACKAGE_TIME_KEY);
+				float value = PlayerPrefs.GetFloat(SPECIAL_PACKAGE_TIME_KEY);
 				return DateTime.FromFileTimeUtc((long)value);
 			}
 			return DateTime.Now;
 		}
 		set
 		{
-			PlayerPrefs.SetFloat(SPECAIL_PACKAGE_TIME_KEY, value.ToFileTimeUtc());
+			PlayerPrefs.SetFloat(SPECIAL_PACKAGE_TIME_KEY, value.ToFileTimeUtc());
 		}
 	}
 
@@ -335,7 +335,7 @@ public class PlayerData
 	/// passed since freeCoinTime, and freeCoinIntervalTime must already be in the past. With no
 	/// stored time, both getters return now, so the 24-hour check fails.
 	/// </summary>
-	public bool CanGetFReeCoin()
+	public bool CanGetFreeCoin()
 	{
 		if (totalFreeCoin < 5)
 		{
@@ -358,7 +358,7 @@ public class PlayerData
 			if (PlayerPrefs.HasKey(FREE_COIN_TIME_KEY))
 			{
 				float value = PlayerPrefs.GetFloat(FREE_COIN_TIME_KEY);
-				// Read back as local time: CanGetFReeCoin compares it with DateTime.Now.
+				// Read back as local time: CanGetFreeCoin compares it with DateTime.Now.
 				return DateTime.FromFileTimeUtc((long)value).ToLocalTime();
 			}
 			return DateTime.Now;
@@ -376,7 +376,7 @@ public class PlayerData
 			if (PlayerPrefs.HasKey(FREE_COIN_INTERVAL_TIME_KEY))
 			{
 				float value = PlayerPrefs.GetFloat(FREE_COIN_INTERVAL_TIME_KEY);
-				// Read back as local time: CanGetFReeCoin compares it with DateTime.Now.
+				// Read back as local time: CanGetFreeCoin compares it with DateTime.Now.
 				return DateTime.FromFileTimeUtc((long)value).ToLocalTime();
 			}
 			return DateTime.Now;
@@ -409,11 +409,11 @@ public class PlayerData
 	public void CalcContinueStartDay()
 	{
 		DateTime now = DateTime.UtcNow;
-		int dD = (now - lastPlayDay).Days;
-		if (dD > 0)
+		int days = (now - lastPlayDay).Days;
+		if (days > 0)
 		{
 			lastPlayDay = now;
-			if (dD == 1)
+			if (days == 1)
 			{
 				// if continue
 				continueStartDay++;
@@ -470,29 +470,29 @@ public class PlayerData
 		}
 	}
 
-	public int lastSpecilLevel
+	public int lastSpecialLevel
 	{
 		get
 		{
 			// The default ids 111 here and 101 for multiplayer are the first levels of those modes
 			// when nothing is stored.
-			return PlayerPrefs.HasKey(LAST_SPECAIL_LEVEL) ? PlayerPrefs.GetInt(LAST_SPECAIL_LEVEL) : 111;
+			return PlayerPrefs.HasKey(LAST_SPECIAL_LEVEL) ? PlayerPrefs.GetInt(LAST_SPECIAL_LEVEL) : 111;
 		}
 		set
 		{
-			PlayerPrefs.SetInt(LAST_SPECAIL_LEVEL, value);
+			PlayerPrefs.SetInt(LAST_SPECIAL_LEVEL, value);
 		}
 	}
 
-	public int lastMuiltPlayerlevel
+	public int lastMultiPlayerLevel
 	{
 		get
 		{
-			return PlayerPrefs.HasKey(LAST_MUILTPLAYER_LEVEL) ? PlayerPrefs.GetInt(LAST_MUILTPLAYER_LEVEL) : 101;
+			return PlayerPrefs.HasKey(LAST_MULTIPLAYER_LEVEL) ? PlayerPrefs.GetInt(LAST_MULTIPLAYER_LEVEL) : 101;
 		}
 		set
 		{
-			PlayerPrefs.SetInt(LAST_MUILTPLAYER_LEVEL, value);
+			PlayerPrefs.SetInt(LAST_MULTIPLAYER_LEVEL, value);
 		}
 	}
 
@@ -554,13 +554,13 @@ public class PlayerData
 	{
 		get
 		{
-			_saveBuildCode = PlayerPrefs.HasKey(SAVE_BUILD_COLD_KEY) ? PlayerPrefs.GetInt(SAVE_BUILD_COLD_KEY) : 0;
+			_saveBuildCode = PlayerPrefs.HasKey(SAVE_BUILD_CODE_KEY) ? PlayerPrefs.GetInt(SAVE_BUILD_CODE_KEY) : 0;
 			return _saveBuildCode;
 		}
 		set
 		{
 			_saveBuildCode = value;
-			PlayerPrefs.SetInt(SAVE_BUILD_COLD_KEY, _saveBuildCode);
+			PlayerPrefs.SetInt(SAVE_BUILD_CODE_KEY, _saveBuildCode);
 		}
 	}
 
@@ -706,15 +706,15 @@ public class PlayerData
 		}
 	}
 
-	public bool haveSpecailPackage
+	public bool haveSpecialPackage
 	{
 		get
 		{
-			return PlayerPrefs.HasKey(HAVA_SPECAIL_PACKAGE_KEY) && PlayerPrefs.GetInt(HAVA_SPECAIL_PACKAGE_KEY) == 1;
+			return PlayerPrefs.HasKey(HAVE_SPECIAL_PACKAGE_KEY) && PlayerPrefs.GetInt(HAVE_SPECIAL_PACKAGE_KEY) == 1;
 		}
 		set
 		{
-			PlayerPrefs.SetInt(HAVA_SPECAIL_PACKAGE_KEY, value ? 1 : 0);
+			PlayerPrefs.SetInt(HAVE_SPECIAL_PACKAGE_KEY, value ? 1 : 0);
 		}
 	}
 
@@ -732,15 +732,15 @@ public class PlayerData
 		}
 	}
 
-	public bool showSpecailPackage
+	public bool showSpecialPackage
 	{
 		get
 		{
-			return PlayerPrefs.HasKey(SHOW_SPECAIL_PACKAGE_KEY) && PlayerPrefs.GetInt(SHOW_SPECAIL_PACKAGE_KEY) == 1;
+			return PlayerPrefs.HasKey(SHOW_SPECIAL_PACKAGE_KEY) && PlayerPrefs.GetInt(SHOW_SPECIAL_PACKAGE_KEY) == 1;
 		}
 		set
 		{
-			PlayerPrefs.SetInt(SHOW_SPECAIL_PACKAGE_KEY, value ? 1 : 0);
+			PlayerPrefs.SetInt(SHOW_SPECIAL_PACKAGE_KEY, value ? 1 : 0);
 		}
 	}
 
@@ -1252,7 +1252,7 @@ public class PlayerData
 	/// These revive counters are not saved to PlayerPrefs, despite the key constants above, and
 	/// reset each session.
 	/// </summary>
-	public int diamodReviveCount{ get; set; }
+	public int diamondReviveCount{ get; set; }
 	public int reviveCount{ get; set; }
 
 	public bool hudIsBuyingDiamond;
@@ -1262,19 +1262,19 @@ public class PlayerData
 	/// <summary>
 	/// Duplicates are ignored. Only a new mark triggers a save.
 	/// </summary>
-	public void UnlockSpecilMark(int mark)
+	public void UnlockSpecialMark(int mark)
 	{
-		if (_unlockSpecilMark.Contains(mark))
+		if (_unlockSpecialMark.Contains(mark))
 		{
 			return;
 		}
-		_unlockSpecilMark.Add(mark);
+		_unlockSpecialMark.Add(mark);
 		Save();
 	}
 
-	public bool IsUnlockSpecilMark(int mark)
+	public bool IsUnlockSpecialMark(int mark)
 	{
-		return _unlockSpecilMark.Contains(mark);
+		return _unlockSpecialMark.Contains(mark);
 	}
 
 	/// <summary>
@@ -1428,11 +1428,11 @@ public class PlayerData
 			// for it.
 			buffer.Write(_boughtGloves[i].id);
 		}
-		buffer.Write(_unlockSpecilMark.Count);
-		for (int i = 0; i < _unlockSpecilMark.Count; i++)
+		buffer.Write(_unlockSpecialMark.Count);
+		for (int i = 0; i < _unlockSpecialMark.Count; i++)
 		{
-			curUnlockSpecilMark = _unlockSpecilMark[i];
-			buffer.Write(_unlockSpecilMark[i]);
+			curUnlockSpecialMark = _unlockSpecialMark[i];
+			buffer.Write(_unlockSpecialMark[i]);
 		}
 		
 		file.Flush();
@@ -1453,7 +1453,7 @@ public class PlayerData
 			// That includes the glove the instance getter adds before calling Load, so glove 1
 			// survives only if the file lists it.
 			_unlockLevel.Clear();
-			_unlockSpecilMark.Clear();
+			_unlockSpecialMark.Clear();
 			_boughtVehicles.Clear();
 			_boughtGloves.Clear();
 			FileStream file = new FileStream(filePath, FileMode.OpenOrCreate);
@@ -1483,13 +1483,13 @@ public class PlayerData
 				count = buffer.ReadInt32();
 				for (int i = 0; i < count; i++)
 				{
-					curUnlockSpecilMark = buffer.ReadInt32();
-					_unlockSpecilMark.Add(curUnlockSpecilMark);
+					curUnlockSpecialMark = buffer.ReadInt32();
+					_unlockSpecialMark.Add(curUnlockSpecialMark);
 				}
 			}
 			else
 			{
-				_unlockSpecilMark.Add(11);
+				_unlockSpecialMark.Add(11);
 			}
 			file.Close();
 			return;
@@ -1497,7 +1497,7 @@ public class PlayerData
 		else
 		{
 			_unlockLevel.Add(1);
-			_unlockSpecilMark.Add(11);
+			_unlockSpecialMark.Add(11);
 		}
 	}
 
@@ -1511,11 +1511,11 @@ public class PlayerData
 
 	public bool startLevel;
 
-	public bool isRecommontBuy;
+	public bool isRecommendBuy;
 
 	public bool isGoldPackageBuy;
 
-	public bool showNovicePacke = false;
+	public bool showNovicePackage = false;
 
 	public bool showgoldPackage = false;
 
@@ -1523,7 +1523,7 @@ public class PlayerData
 
 	public bool lvModelIapGetkey = false;
 
-	public bool muiltplayerGetkey = false;
+	public bool multiplayerGetkey = false;
 
 	public bool garageBuyGloveKey = false;
 
@@ -1536,6 +1536,6 @@ public class PlayerData
 
 	public bool buyBike;
 
-	public bool garageBuyNovicePacage;
+	public bool garageBuyNovicePackage;
 
 }

@@ -756,16 +756,16 @@ public class UISettlement : MonoBehaviour {
 
     }
 
-    IEnumerator ShowSpecilPackage()
+    IEnumerator ShowSpecialPackage()
     {
         yield return new WaitForSeconds(3);
-        PlayerData.instance.haveSpecailPackage = true;
+        PlayerData.instance.haveSpecialPackage = true;
         PlayerData.instance.showSpecialIapIcon = true;
         // Only the second assignment takes effect. totalCancelPayKey ends as 1.
         PlayerData.instance.totalCancelPayKey = 3;
         PlayerData.instance.totalCancelPayKey = 1;
         // Uses local time, while the lucky timer uses UTC.
-        PlayerData.instance.specailPackageTime = DateTime.Now.AddDays(1);
+        PlayerData.instance.specialPackageTime = DateTime.Now.AddDays(1);
         ClientCore.TSingleton<ClientCore.UIManagerT>.Singleton.ShowWindow("SpecialIapPanel");
     }
 

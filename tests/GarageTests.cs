@@ -39,8 +39,8 @@ public class GarageTests
         GaragePanel g = Enter();
         // No bike, so no upgrade is affordable: the special pack is shown and armed for a day.
         Assert.True(Shown("SpecialIapPanel"));
-        Assert.True(data.haveSpecailPackage);
-        Assert.InRange((data.specailPackageTime.ToUniversalTime() - DateTime.UtcNow).TotalHours, 23, 25);
+        Assert.True(data.haveSpecialPackage);
+        Assert.InRange((data.specialPackageTime.ToUniversalTime() - DateTime.UtcNow).TotalHours, 23, 25);
 
         Assert.Equal(("Rookie", "200", "+ 1"), (g.txtName.text, g.txtPrice.text, g.txtLife.text));
         Assert.Equal(new[] { 120f, 20f, 20f }, Array.ConvertAll(g.attrBars, b => b.value));
@@ -128,7 +128,7 @@ public class GarageTests
         if (bike == 5) GameObject.Find("NoviceIapPanel").GetComponent<UIIapPackWnd>().OnBuy();
         Assert.NotNull(data.GetBoughtVehicle(bike));
         Assert.False(g.btnBuy.activeInHierarchy);
-        Assert.False(data.garageBuyNovicePacage);
+        Assert.False(data.garageBuyNovicePackage);
     }
 
     [Fact]

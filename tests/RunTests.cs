@@ -255,7 +255,7 @@ public class RunTests
         Ride(2);
         if (lucky) { Data.onLuckyTask = true; Data.luckyMotorId = 8; }
         else if (free) { Data.Buy(VehicleManager.instance.GetVehicleInfo(2)); Data.Buy(VehicleManager.instance.GetVehicleInfo(3)); Data.UseFreeBike = true; }
-        else { Data.addMotorLife = 2; Data.reviveCount = Data.diamodReviveCount = 1; }
+        else { Data.addMotorLife = 2; Data.reviveCount = Data.diamondReviveCount = 1; }
         TimeOut();
         AssertPanel(lives, price);
     }

@@ -32,23 +32,23 @@ public class StartupTests
         Assert.NotNull(AdManager.instance.curAd);
         Assert.Equal(1, data.GetBoughtGlove(1).id);
         // The special pack opens (0..3 + 2) * 12 hours ahead; free coins are open at once.
-        double special = HoursFromNow(data.specailPackageTime);
+        double special = HoursFromNow(data.specialPackageTime);
         Assert.Contains(new[] { 24, 36, 48, 60 }, h => Math.Abs(special - h) < 0.25);
-        Assert.True(data.CanGetFReeCoin());
+        Assert.True(data.CanGetFreeCoin());
         Assert.InRange(HoursFromNow(data.firstStartTime), -0.25, 0.25);
         Assert.Equal(0, data.continueStartDay);
-        Assert.True(data.showNovicePacke);
+        Assert.True(data.showNovicePackage);
 
         // The globals outlive the garage; a second start on the same folder keeps the first stamp and the streak.
         TestGame.Load(Scenes.Garage);
         Assert.True(LevelManager.instance != null);
         float first = PlayerPrefs.GetFloat(PlayerData.FIRST_START_TIME_KEY);
-        float specialStored = PlayerPrefs.GetFloat(PlayerData.SPECAIL_PACKAGE_TIME_KEY);
+        float specialStored = PlayerPrefs.GetFloat(PlayerData.SPECIAL_PACKAGE_TIME_KEY);
         data.continueStartDay = 2;
         TestGame.Fresh(dir);
         TestGame.Load(Scenes.Entry);
         Assert.Equal(first, PlayerPrefs.GetFloat(PlayerData.FIRST_START_TIME_KEY));
-        Assert.Equal(specialStored, PlayerPrefs.GetFloat(PlayerData.SPECAIL_PACKAGE_TIME_KEY));
+        Assert.Equal(specialStored, PlayerPrefs.GetFloat(PlayerData.SPECIAL_PACKAGE_TIME_KEY));
         Assert.Equal(2, PlayerData.instance.continueStartDay);
         Assert.Equal(1, Globals());
     }
@@ -63,7 +63,7 @@ public class StartupTests
         UnityEngine.Object.DontDestroyOnLoad(canvas.gameObject);
         TestGame.Load(Scenes.Garage);
         Host.Run(0.5f);
-        data.showNovicePacke = false;
+        data.showNovicePackage = false;
         SetLastStart(1.5);   // a first boot would count this as the next day
 
         GaragePanel.instance.BackToEntryScene();
@@ -73,7 +73,7 @@ public class StartupTests
         Assert.Same(globals, LevelManager.instance);
         Assert.Equal(1, Globals());
         Assert.Equal(0, data.continueStartDay);
-        Assert.False(data.showNovicePacke);
+        Assert.False(data.showNovicePackage);
     }
 
     [Fact]
@@ -83,7 +83,7 @@ public class StartupTests
         string dir = Application.persistentDataPath;
         data.UnlockLevel(5);
         data.UnlockLevel(2);
-        data.UnlockSpecilMark(12);
+        data.UnlockSpecialMark(12);
         data.Buy(VehicleManager.instance.GetVehicleInfo(1));
         VehicleInfo bike = data.Buy(VehicleManager.instance.GetVehicleInfo(3));
         Assert.Null(data.Buy(VehicleManager.instance.GetVehicleInfo(3)));
@@ -100,7 +100,7 @@ public class StartupTests
         Assert.NotSame(data, loaded);
         Assert.Equal(new[] { true, true, false, false, true }, new[] { 1, 2, 3, 4, 5 }.Select(loaded.IsUnlock));
         Assert.Equal(5, loaded.GetLastUnlockLevel());
-        Assert.True(loaded.IsUnlockSpecilMark(11) && loaded.IsUnlockSpecilMark(12));
+        Assert.True(loaded.IsUnlockSpecialMark(11) && loaded.IsUnlockSpecialMark(12));
         Assert.NotNull(loaded.GetBoughtVehicle(1));
         Assert.Null(loaded.GetBoughtVehicle(2));
         VehicleInfo back = loaded.GetBoughtVehicle(3);
@@ -147,12 +147,12 @@ public class StartupTests
         TestGame.Fresh();
         PlayerData data = PlayerData.instance;
         data.noviceIap = novice;
-        data.haveSpecailPackage = special;
+        data.haveSpecialPackage = special;
         data.goldPackageIap = goldPack;
 
         TestGame.Load(Scenes.Entry);
 
-        bool[] flags = { data.showNovicePacke, data.showSpecailPackage, data.showgoldPackage, data.showRecommendPackage };
+        bool[] flags = { data.showNovicePackage, data.showSpecialPackage, data.showgoldPackage, data.showRecommendPackage };
         Assert.Equal(Enumerable.Range(0, 4).Select(i => i == flagged), flags);
     }
 
@@ -168,7 +168,7 @@ public class StartupTests
             w.Write(1); w.Write(2);                               // glove 2
             w.Write(1); w.Write(13);                              // bytes past the old format: not a marks block
         }
-        PlayerPrefs.SetInt(PlayerData.SAVE_BUILD_COLD_KEY, 2);
+        PlayerPrefs.SetInt(PlayerData.SAVE_BUILD_CODE_KEY, 2);
 
         PlayerData data = PlayerData.instance;
 
@@ -176,7 +176,7 @@ public class StartupTests
         Assert.Equal(new[] { 1, 0, 4 }, data.GetBoughtVehicle(2).attrLevel.Select(l => (int)l));
         Assert.NotNull(data.GetBoughtGlove(2));
         Assert.Null(data.GetBoughtGlove(1));
-        Assert.True(data.IsUnlockSpecilMark(11));
-        Assert.False(data.IsUnlockSpecilMark(13));
+        Assert.True(data.IsUnlockSpecialMark(11));
+        Assert.False(data.IsUnlockSpecialMark(13));
     }
 }

@@ -141,8 +141,8 @@ public class IapManager
         {
             PlayerData data = PlayerData.instance;
             // Bikes 5 and 10 bought in-app from the garage: the garage shows the bike owned.
-            bool garageBike = data.garageBuyNovicePacage;
-            data.garageBuyNovicePacage = false;
+            bool garageBike = data.garageBuyNovicePackage;
+            data.garageBuyNovicePackage = false;
             if (!paid)
             {
                 data.ADDPayFailedCountWithIapID(info.id);

@@ -71,7 +71,7 @@ public class LevelManager : MonoBehaviour
             data.UnlockLevel(data.curLevel);
         }
         data.reviveCount = 0;
-        data.diamodReviveCount = 0;
+        data.diamondReviveCount = 0;
         time = curLevel.time;
         totalTime = 0;
         totalScore = 0;
