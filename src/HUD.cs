@@ -108,7 +108,7 @@ public class HUD : WWindow
         ShowSettlement,
     }
 
-    private HUDState _stae = HUDState.Default;
+    private HUDState _state = HUDState.Default;
     private List<Image> _imgFlags = new List<Image>();
 
     //暂停菜单的显示参数
@@ -198,12 +198,12 @@ public class HUD : WWindow
     }
 
     //专为游戏主界面进行
-    private void PrecessTime()
+    private void ProcessTime()
     {
         float time = LevelManager.instance.time;
         if (time < 10.0f)
         {
-            int theIntroduce = (int)time;
+            int wholeSeconds = (int)time;
             // Over the last 10 seconds the countdown volume rises as time runs out, capped at 1.
             // For example, time 8 gives 2 * (1 - 0.8) = 0.4, and anything at or below 5 gives 1.
             // While the pause panel is open the volume is forced to 0.
@@ -211,15 +211,15 @@ public class HUD : WWindow
             // The colour and size pulse flips direction every whole second. In even seconds it
             // goes from orange to red and from 1x to 1.2x. In odd seconds it goes back, so the
             // text breathes without jumping.
-            if (theIntroduce % 2 == 0)
+            if (wholeSeconds % 2 == 0)
             {
-                txtTime.color = Color.Lerp(textOrangeColor, textRedColor, (time - theIntroduce));
-                txtTime.transform.localScale = Vector3.Lerp(new Vector3(1f, 1f, 1f), textScaleVec, (time - theIntroduce));
+                txtTime.color = Color.Lerp(textOrangeColor, textRedColor, (time - wholeSeconds));
+                txtTime.transform.localScale = Vector3.Lerp(new Vector3(1f, 1f, 1f), textScaleVec, (time - wholeSeconds));
             }
             else
             {
-                txtTime.color = Color.Lerp(textOrangeColor, textRedColor, 1 - (time - theIntroduce));
-                txtTime.transform.localScale = Vector3.Lerp(new Vector3(1f, 1f, 1f), textScaleVec, 1 - (time - theIntroduce));
+                txtTime.color = Color.Lerp(textOrangeColor, textRedColor, 1 - (time - wholeSeconds));
+                txtTime.transform.localScale = Vector3.Lerp(new Vector3(1f, 1f, 1f), textScaleVec, 1 - (time - wholeSeconds));
             }
         }
         else
@@ -303,7 +303,7 @@ public class HUD : WWindow
         // During the revive countdown the timer bar shrinks from 313 to 0 pixels wide over 5
         // seconds, then the panel stays up until 8 seconds have passed before the state switches
         // to settlement. For example, at t = 2.5 the bar is about 156 pixels wide.
-        if (_stae == HUDState.ReviveTick)
+        if (_state == HUDState.ReviveTick)
         {
             float t = Time.time - _reviveStartTick;
             if (t < 5)
@@ -313,13 +313,13 @@ public class HUD : WWindow
             }
             if (t > 8)    //8秒后,忙活的广告也该结束了
             {
-                _stae = HUDState.ShowSettlement;
+                _state = HUDState.ShowSettlement;
             }
         }
-        else if (_stae == HUDState.ShowSettlement)
+        else if (_state == HUDState.ShowSettlement)
         {
             OnEnd();
-            _stae = HUDState.Default;
+            _state = HUDState.Default;
         }
     }
 
@@ -330,7 +330,7 @@ public class HUD : WWindow
             return;
         }
 
-        PrecessTime();
+        ProcessTime();
     }
 
     public void PlayGoSound()
@@ -358,7 +358,7 @@ public class HUD : WWindow
         }
     }
 
-    private Vector3 Percent3Position(float percent)
+    private Vector3 PercentToPosition(float percent)
     {
         //fake value
         // Flag positions use a fixed range from -349 to +349, not endFlag, so they only line up
@@ -378,7 +378,7 @@ public class HUD : WWindow
             {
                 Transform inst = GameObject.Instantiate<Transform>(progressFlag);
                 inst.SetParent(progressBar.transform);
-                inst.GetComponent<RectTransform>().localPosition = Percent3Position(stages[i]);
+                inst.GetComponent<RectTransform>().localPosition = PercentToPosition(stages[i]);
                 inst.GetComponent<RectTransform>().localScale = Vector3.one;
                 if (i != (stages.Count - 1))
                 {
@@ -553,9 +553,9 @@ public class HUD : WWindow
         distanceGO.SetActive(visible);
         txtDistance.text = Math.Round(distance, 2) + "";
     }
-    public void ShowScoer(float scoer)
+    public void ShowScore(float score)
     {
-        txtScore.text = (int)scoer + "";
+        txtScore.text = (int)score + "";
     }
 
     public void ShowRemainTime(bool visible, float leftTime)
@@ -845,7 +845,7 @@ public class HUD : WWindow
         }
         txtGameOverLife.text = life + "";
         _reviveStartTick = Time.time;
-        _stae = HUDState.ReviveTick;
+        _state = HUDState.ReviveTick;
     }
 
     [ComBind]
@@ -855,12 +855,12 @@ public class HUD : WWindow
         Debug.Log("OnPlayVideoHUD,123456");
         // Once the revive window has expired and settlement is under way, revive buttons are
         // ignored.
-        if (_stae == HUDState.ShowSettlement)
+        if (_state == HUDState.ShowSettlement)
         {
             Debug.Log("OnPlayVideoHUD,1234567");
             return;
         }
-        _stae = HUDState.Default;
+        _state = HUDState.Default;
         StopCoroutine(InnerGameOver(BikeControlEx.instance.crash));
         gameOverPanel.GetComponent<AnimationTools>().Trigger("Hide");
         Debug.Log("OnPlayVideoHUD,12345678");
@@ -878,11 +878,11 @@ public class HUD : WWindow
     [ComBind]
     public void OnPlayDiamond()
     {
-        if (_stae == HUDState.ShowSettlement)
+        if (_state == HUDState.ShowSettlement)
         {
             return;
         }
-        _stae = HUDState.Default;
+        _state = HUDState.Default;
         BuyDiamond();
     }
 
@@ -926,7 +926,7 @@ public class HUD : WWindow
     public void OnEnd()
     {
         Debug.Log("HUD,OnEnd,WWindow");
-        _stae = HUDState.Default;
+        _state = HUDState.Default;
         gameOverPanel.GetComponent<AnimationTools>().Trigger("Hide");
         StartCoroutine(ShowSettlement(false));
     }
@@ -1123,7 +1123,7 @@ public class HUD : WWindow
         txtFloat.gameObject.SetActive(false);
     }
 
-    private void PlayAddScoerComplete()
+    private void PlayAddScoreComplete()
     {
         txtAddScore.gameObject.SetActive(false);
     }

@@ -124,7 +124,7 @@ public class LevelManager : MonoBehaviour
     void Update()
     {
         bool running = GameStateManager.state == GameState.Running && _hud != null && BikeControlEx.instance != null;
-        // The last ten seconds tick (HUD.PrecessTime sets the volume).
+        // The last ten seconds tick (HUD.ProcessTime sets the volume).
         SoundManger.instance.PlayCountDownSound(running && timed && time < 10);
         if (!running)
         {
@@ -147,7 +147,7 @@ public class LevelManager : MonoBehaviour
             _lastZ = z;
         }
         _hud.ShowDistance(true, z / 1000f);
-        _hud.ShowScoer(totalScore);
+        _hud.ShowScore(totalScore);
         if (hasGoal)
         {
             _hud.UpdateCursor(z / curLevel.distance);
