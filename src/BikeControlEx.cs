@@ -29,7 +29,7 @@ public class BikeControlEx : MonoBehaviour
     Rigidbody _myRigidbody;
     Renderer[] _allRenderers;
     float _accel, _steer;
-    float _steelRotationX,_steelRotationY;
+    float _steerRotationX,_steerRotationY;
     public bool rotateHandleAroundZ;
     public float handleRotateAmount;
 
@@ -64,7 +64,7 @@ public class BikeControlEx : MonoBehaviour
     public float maxTurn    = 1.5f;
     public float halfWidth = 2.0f;
     public float frontLength = 7.0f;
-    float _handing = 500;
+    float _handling = 500;
     float _motorRotationDamping = 10.0f;
     HitLocation _vehicleHitLocation = HitLocation.Back;
 
@@ -143,8 +143,8 @@ public class BikeControlEx : MonoBehaviour
 
         _myRigidbody = transform.GetComponent<Rigidbody>();
         _steerRotation = this.bikeSteer.localRotation;
-        _steelRotationX = _steerRotation.eulerAngles.x;
-        _steelRotationY = _steerRotation.eulerAngles.y;
+        _steerRotationX = _steerRotation.eulerAngles.x;
+        _steerRotationY = _steerRotation.eulerAngles.y;
         if (analogSpeedIndicator != null) {
             _initSpeedIndicatorRotation = analogSpeedIndicator.localEulerAngles;
         }
@@ -497,9 +497,9 @@ public class BikeControlEx : MonoBehaviour
         {
             // Lean target grows with speed. At moveSpeed 25 with full steer, it is 10 + 1 + 1 =
             // 12.
-            float steer2 = (10f + (moveSpeed - 15.0f) * 0.1f + _handing * 0.002f) * steerAmount * (1.0f);
+            float leanTarget = (10f + (moveSpeed - 15.0f) * 0.1f + _handling * 0.002f) * steerAmount * (1.0f);
             
-            motorRotation = Mathf.Lerp(motorRotation, steer2, (_motorRotationDamping * Time.deltaTime));
+            motorRotation = Mathf.Lerp(motorRotation, leanTarget, (_motorRotationDamping * Time.deltaTime));
 
             // During a hit recovery, lean toward the struck vehicle is blocked: a rear hit allows
             // only non-negative lean, a hit with the bike on the car's right only non-negative and
@@ -534,12 +534,12 @@ public class BikeControlEx : MonoBehaviour
             handleRotateAmount = Mathf.Lerp(handleRotateAmount, steerAmount*10.0f, 10* Time.deltaTime);
             if (rotateHandleAroundZ)
             {
-                bikeSteer.localRotation = Quaternion.Euler(_steelRotationX, _steelRotationY, handleRotateAmount);
+                bikeSteer.localRotation = Quaternion.Euler(_steerRotationX, _steerRotationY, handleRotateAmount);
                
             }
             else
             {
-                bikeSteer.localRotation = Quaternion.Euler(_steelRotationX,handleRotateAmount, 0f);
+                bikeSteer.localRotation = Quaternion.Euler(_steerRotationX,handleRotateAmount, 0f);
             }
                 
             
@@ -586,7 +586,7 @@ public class BikeControlEx : MonoBehaviour
 
         if (PlayerData.instance.newBie)
         {
-            HitVechileSlowly(vehicle, 13);
+            HitVehicleSlowly(vehicle, 13);
             return;
         }
 
@@ -612,14 +612,14 @@ public class BikeControlEx : MonoBehaviour
                 if (moveSpeed > vehicle.curSpeed + 50 * GlobalConfig.oneOverMsToKmhFactor)
                     Crash();
                 else
-                    HitVechileSlowly(vehicle, 4);
+                    HitVehicleSlowly(vehicle, 4);
             }
             else
             {
                 if (moveSpeed > vehicle.curSpeed + 50 * GlobalConfig.oneOverMsToKmhFactor)
                     Crash();
                 else
-                    HitVechileSlowly(vehicle, 13);
+                    HitVehicleSlowly(vehicle, 13);
             }
                 
             
@@ -639,7 +639,7 @@ public class BikeControlEx : MonoBehaviour
         UINewBie.instance.HiteModelCar();
     }
 
-    void HitVechileSlowly(VehicleObject vehicle, float speedDecrease)
+    void HitVehicleSlowly(VehicleObject vehicle, float speedDecrease)
     {
         SoundManger.instance.PlayLowcrashSound();
         _cameraShaker.CrashWithSpeed(speedKmh);
@@ -807,11 +807,11 @@ public class BikeControlEx : MonoBehaviour
             // First gear revs freely, so there is no inertial torque from the rev change.
             if (curGear == 1)
             {
-                mEngineEngineRadDiff = 0.0f;
+                mEngineRadDiff = 0.0f;
             }
             else
             {
-                mEngineEngineRadDiff = Mathf.Clamp(RpmToRds(curRpm - prevRpm), -10.0f, 10.0f);
+                mEngineRadDiff = Mathf.Clamp(RpmToRds(curRpm - prevRpm), -10.0f, 10.0f);
             }
             mEngineProducedTorque = CalculateEngineTorque();
             prevRpm = curRpm;
@@ -836,7 +836,7 @@ public class BikeControlEx : MonoBehaviour
         }
         else
         {
-            mEngineInertialTorque = mEngineEngineRadDiff * 30f;
+            mEngineInertialTorque = mEngineRadDiff * 30f;
         }
 
         float gasFactor = _gasPressed ? 1.0f : 0.0f;
@@ -971,7 +971,7 @@ public class BikeControlEx : MonoBehaviour
     float mEngineProducedTorque;
     float mEngineDampingTorque;
     float mEngineInertialTorque;
-    float mEngineEngineRadDiff;
+    float mEngineRadDiff;
     float prevRpm;
     float mRpmForInternalUsage;
     bool mClutchEffect;
