@@ -636,7 +636,7 @@ public class BikeControlEx : MonoBehaviour
 
     void NewBieHitEnd()
     {
-        UINewBie.instance.HiteModelCar();
+        UINewBie.instance.HitModelCar();
     }
 
     void HitVehicleSlowly(VehicleObject vehicle, float speedDecrease)

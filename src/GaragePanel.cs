@@ -49,7 +49,7 @@ public class GaragePanel : MonoBehaviour
     private int carten = 10;
 
     public static GaragePanelType garagePanelType { get; set; }
-    private bool _haveCurBie = true;
+    private bool _haveCurBike = true;
     VehicleCfgInfo _curVehicleCfg;
     private VehicleInfo _curVehicle;
     public MultiImageButton btnPrev;
@@ -165,14 +165,14 @@ public class GaragePanel : MonoBehaviour
         if (carPositions == null)
         {
             carPositions = new List<float>();
-            int lenth = VehicleManager.instance._vehicleInfos.Count;
-            for (int i = 0; i < lenth; ++i)
+            int length = VehicleManager.instance._vehicleInfos.Count;
+            for (int i = 0; i < length; ++i)
             {
                 // Maps vehicle index i to a normalized scroll position so the first and last three
                 // entries sit at the scroll ends. With 10 vehicles the divisor is 4, so index 3
                 // gives 0 and index 7 gives 1; indices below 3 go negative and above 7 exceed 1.
                 // Fewer than six vehicles makes the divisor zero or negative.
-                float position = (i - 3) * 1f / (lenth - 3 - 3 + 1);
+                float position = (i - 3) * 1f / (length - 3 - 3 + 1);
 
                 carPositions.Add(position);
 
@@ -201,7 +201,7 @@ public class GaragePanel : MonoBehaviour
             //已经购买
             if (boughtVehicle != null)
             {
-                this._haveCurBie = true;
+                this._haveCurBike = true;
                 btnPlay.gameObject.SetActive(true);
                 txtNeedLevel.gameObject.SetActive(false);
                 btnBuyDot.SetActive(false);
@@ -220,7 +220,7 @@ public class GaragePanel : MonoBehaviour
             }
             else
             {
-                this._haveCurBie = false;
+                this._haveCurBike = false;
                 btnPlay.gameObject.SetActive(false);
                 txtNoviceTip.gameObject.SetActive(false);
                 // Vehicles 5 and 10 are sold through in-app purchases rather than coins. The tip
@@ -258,7 +258,7 @@ public class GaragePanel : MonoBehaviour
                 }
                 // The level hint is shown only while the player is below the bike's required
                 // level.
-                txtNeedLevel.gameObject.SetActive(PlayerExpManager.instance.GetPlayerLever() < _curVehicleCfg.level);
+                txtNeedLevel.gameObject.SetActive(PlayerExpManager.instance.GetPlayerLevel() < _curVehicleCfg.level);
                 btnBuy.SetActive(true);
                 lockPanel.SetActive(true);
                 for (int i = 0; i < 3; i++)
@@ -303,7 +303,7 @@ public class GaragePanel : MonoBehaviour
 
         // Badges are refreshed every physics step. The upgrade dot appears only when the viewed
         // bike is owned.
-        upDot.SetActive(_haveCurBie && VehicleManager.instance.CanUpGrade());
+        upDot.SetActive(_haveCurBike && VehicleManager.instance.CanUpGrade());
         bikeDot.SetActive(VehicleManager.instance.CanBuyCar());
         gloveDot.SetActive(VehicleManager.instance.CanBuyGlove());
     }
@@ -382,7 +382,7 @@ public class GaragePanel : MonoBehaviour
             int needGold = _curVehicleCfg.gold - PlayerData.instance.gold;
             // Player level gates gold purchases. Below the required level, each purchase also
             // spends one unlockMotorKey.
-            if (PlayerExpManager.instance.GetPlayerLever() >= _curVehicleCfg.level)
+            if (PlayerExpManager.instance.GetPlayerLevel() >= _curVehicleCfg.level)
             {
                 Debug.Log("GaragePanel,OnBuy4");
                 //金币购买
@@ -559,7 +559,7 @@ public class GaragePanel : MonoBehaviour
         {
             PlayLevelUPSound();
 
-            PlayLeveUpEffect();
+            PlayLevelUpEffect();
 
             guideUpAttribute.SetActive(false);
             if (PlayerData.instance.gold >= guidePrice)
@@ -601,7 +601,7 @@ public class GaragePanel : MonoBehaviour
             {
                 PlayLevelUPSound();
 
-                PlayLeveUpEffect();
+                PlayLevelUpEffect();
             }
             PlayerData.instance.haveUpBikeAttribute = true;
             PlayerData.instance.gold -= levelUpInfo.consumeGold[attrIndex];
@@ -638,7 +638,7 @@ public class GaragePanel : MonoBehaviour
 
     GameObject levelUpeffect;
 
-    public void PlayLeveUpEffect()
+    public void PlayLevelUpEffect()
     {
         // Any effect still alive is removed first, so only one level-up effect exists at a time.
         Destroy(levelUpeffect);

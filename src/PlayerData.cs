@@ -422,14 +422,14 @@ public class PlayerData
 				if (continueStartDay > 4)
 				{
 					continueStartDay = 4;
-					DailyPrizeManager.instance.DelectDailyKey(5);
+					DailyPrizeManager.instance.DeleteDailyKey(5);
 				}
 			}
 			else
 			{
 				// if lose continue
 				continueStartDay = 0;
-				DailyPrizeManager.instance.DelectDailyKey(0);
+				DailyPrizeManager.instance.DeleteDailyKey(0);
 			}
 		}
 	}

@@ -164,13 +164,13 @@ public class UISettlement : MonoBehaviour {
 
             bool levelUp = false;
 
-            int curPlayerLevel = PlayerExpManager.instance.GetPlayerLever();
+            int curPlayerLevel = PlayerExpManager.instance.GetPlayerLevel();
             // Player experience grows by scoreGold, which is 40% of the score. Example: a score of
             // 250 adds 100 exp. Level is read before and after to detect a level-up.
             PlayerData.instance.playerExp += scoreGold;
-            int _curPlayerLevel = PlayerExpManager.instance.GetPlayerLever();
+            int newPlayerLevel = PlayerExpManager.instance.GetPlayerLevel();
 
-            if (_curPlayerLevel > curPlayerLevel)
+            if (newPlayerLevel > curPlayerLevel)
             {
                 // The level-up panel is skipped only when the player is on the last unlocked level
                 // and that level is group 3. In that case the lucky-task guide opens instead.
@@ -249,7 +249,7 @@ public class UISettlement : MonoBehaviour {
 
                         Dictionary<string, string> data = new Dictionary<string, string>();
                         data["Level"] = LevelManager.instance.curLevel.group + "";
-                        data["PlayerLevel"] = PlayerExpManager.instance.GetPlayerLever() + "";
+                        data["PlayerLevel"] = PlayerExpManager.instance.GetPlayerLevel() + "";
                         data["MotorID"] = PlayerData.instance.curUseVehicle + "";
                         data["Gold"] = PlayerData.instance.gold + "";
                         data["Cash"] = PlayerData.instance.diamond + "";
@@ -605,7 +605,7 @@ public class UISettlement : MonoBehaviour {
     {
         yield return new WaitForSeconds(3);
         // The level is read again after 3 s, and its reward is added straight to the balances.
-        PlayerExpInfo info = PlayerExpManager.instance.GetPlayerExpInfoWithLevel(PlayerExpManager.instance.GetPlayerLever());
+        PlayerExpInfo info = PlayerExpManager.instance.GetPlayerExpInfoWithLevel(PlayerExpManager.instance.GetPlayerLevel());
 
         if (info != null)
         {
@@ -613,7 +613,7 @@ public class UISettlement : MonoBehaviour {
             levelupPanel.MoveIn(0.1f);
             txtLevelupGold.text = info.gold + "";
             txtLevelupDiamond.text = info.diamond + "";
-            txtLevelupLevel.text = Language.instance.GetText(71) +"  " + PlayerExpManager.instance.GetPlayerLever() + " !";
+            txtLevelupLevel.text = Language.instance.GetText(71) +"  " + PlayerExpManager.instance.GetPlayerLevel() + " !";
 
             PlayerData.instance.gold += info.gold;
             PlayerData.instance.diamond += info.diamond;
@@ -662,10 +662,10 @@ public class UISettlement : MonoBehaviour {
     {
         yield return new WaitForSeconds(3);
         
-        int _temptGold = tempGold;
+        int shownGold = tempGold;
         // Ends only when the displayed value reaches totalGold exactly. MoveTowards never passes
         // its target, so the loop ends even if totalGold is smaller than tempGold.
-        while (_temptGold != totalGold)
+        while (shownGold != totalGold)
         {
             SoundManger.instance.PlayCoinCount(true);
             // Above 1/deltaTime coins, the counter steps by the whole difference times deltaTime,
@@ -673,14 +673,14 @@ public class UISettlement : MonoBehaviour {
             // frame. Smaller gaps step by one coin per frame.
             if (totalGold - tempGold > 1/Time.deltaTime)
             {
-                _temptGold = (int)Mathf.MoveTowards(_temptGold, totalGold, (totalGold - tempGold) * Time.deltaTime);
+                shownGold = (int)Mathf.MoveTowards(shownGold, totalGold, (totalGold - tempGold) * Time.deltaTime);
             }
             else
             {
-                _temptGold = (int)Mathf.MoveTowards(_temptGold, totalGold, 1);
+                shownGold = (int)Mathf.MoveTowards(shownGold, totalGold, 1);
             }
            
-            txtTotalGold.text = _temptGold + "";
+            txtTotalGold.text = shownGold + "";
             yield return new WaitForSeconds(Time.deltaTime);
         }
         SoundManger.instance.PlayCoinCount(false);

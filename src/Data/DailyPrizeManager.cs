@@ -24,7 +24,7 @@ public class DailyPrizeManager
     /// the streak breaks (every mark goes, the prizes start over) and with 5 when the streak stays
     /// at its top (the last day's prize can be claimed again each day).
     /// </summary>
-    public void DelectDailyKey(int day)
+    public void DeleteDailyKey(int day)
     {
         for (int d = day; d <= MAX_DAY; d++)
         {

@@ -41,7 +41,7 @@ public class PlayerExpManager
     }
 
     /// <summary>The highest level whose exp the player has reached.</summary>
-    public int GetPlayerLever()
+    public int GetPlayerLevel()
     {
         int exp = PlayerData.instance.playerExp;
         int level = 1;

@@ -169,7 +169,7 @@ public class VehicleManager
     /// <summary>The bike whose level equals the player's current level, or null.</summary>
     public VehicleCfgInfo GetVehicleInfoWithPlayerExp()
     {
-        int level = PlayerExpManager.instance.GetPlayerLever();
+        int level = PlayerExpManager.instance.GetPlayerLevel();
         return _vehicleInfos.Find(cfg => cfg.level == level);
     }
 
@@ -209,7 +209,7 @@ public class VehicleManager
     public bool CanBuyCar()
     {
         PlayerData data = PlayerData.instance;
-        int playerLevel = PlayerExpManager.instance.GetPlayerLever();
+        int playerLevel = PlayerExpManager.instance.GetPlayerLevel();
         foreach (VehicleCfgInfo cfg in _vehicleInfos)
         {
             if (!IsIapVehicle(cfg.id) && data.GetBoughtVehicle(cfg.id) == null && data.gold >= cfg.gold

@@ -14,7 +14,7 @@ public class UINewBie : MonoBehaviour
     public GameObject hitTip;
 
     // The bike has slid back after bumping the model car: show the tip and let the ride go on.
-    public void HiteModelCar()
+    public void HitModelCar()
     {
         hitTip.SetActive(true);
         GameStateManager.state = GameState.Running;
