@@ -501,22 +501,18 @@ public class BikeControlEx : MonoBehaviour
             
             motorRotation = Mathf.Lerp(motorRotation, leanTarget, (_motorRotationDamping * Time.deltaTime));
 
-            // During a hit recovery, lean toward the struck vehicle is blocked: a rear hit allows
-            // only non-negative lean, a hit with the bike on the car's right only non-negative and
-            // on its left only non-positive.
+            // During a hit recovery, lean toward the struck vehicle is blocked: a hit with the bike
+            // on the car's left allows only non-positive lean, a rear or right-side hit only
+            // non-negative.
             if (_hasHitVehicle)
             {
-                if (_vehicleHitLocation == HitLocation.Back)
+                if (_vehicleHitLocation == HitLocation.Left)
                 {
-                    motorRotation = Mathf.Max(0, motorRotation);
-                }                
-                else if (_vehicleHitLocation == HitLocation.Right)
-                {
-                    motorRotation = Mathf.Max(0, motorRotation);
+                    motorRotation = Mathf.Min(0, motorRotation);
                 }
                 else
                 {
-                    motorRotation = Mathf.Min(0, motorRotation);
+                    motorRotation = Mathf.Max(0, motorRotation);
                 }
             }
             
